@@ -414,9 +414,9 @@ namespace MelteTia.ViewModels
                     if (UnitPanel.Count > 0)
                     {
                         // With no fixed mode, the combo follows the first listed sensor's
-                        // BaudRateMode, used directly as the index. It falls back to the first
+                        // BaudRateMode, less one as the index. It falls back to the first
                         // entry when the panel is empty.
-                        PodcastControlPanel.BaudRate.SelectedIndex = (int)(UnitPanel.OfType<SenserUnit>().First().BaudRateMode);
+                        PodcastControlPanel.BaudRate.SelectedIndex = (int)(UnitPanel.OfType<SenserUnit>().First().BaudRateMode) - 1;
                     }
                     else
                     {

@@ -322,7 +322,7 @@ namespace MelteTia.ViewModels
                     PodcastControlPanel.BaudRate.IsEnabled = true;
                     if (UnitPanel.Count > 0)
                     {
-                        PodcastControlPanel.BaudRate.SelectedIndex = (int)(UnitPanel.OfType<SenserUnit>().First().BaudRateMode);
+                        PodcastControlPanel.BaudRate.SelectedIndex = (int)(UnitPanel.OfType<SenserUnit>().First().BaudRateMode) - 1;
                     }
                     else
                     {

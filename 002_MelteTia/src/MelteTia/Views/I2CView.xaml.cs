@@ -24,7 +24,7 @@ namespace MelteTia.Views
             vm = DataContext as ViewModels.I2CViewModel;
             vm.UnitSelectedModeChanged += (object sender, EventArgs e) =>
             {
-                // ControlPanal starts at Height 0 in the XAML. Each mode change replays the reveal
+                // ControlPanal starts at Height 66 in the XAML. Each mode change replays the reveal
                 // from 0 to 66.
                 UIAnimation.DoubleAnimation(ControlPanal, HeightProperty, 0, 66, new TimeSpan(0, 0, 0, 0, 150));
             };
@@ -77,6 +77,25 @@ namespace MelteTia.Views
             if (!Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.RightCtrl) && !Keyboard.IsKeyDown(Key.RightShift) && !Keyboard.IsKeyDown(Key.LeftShift))
             {
                 vm.podcastmode = true;
+            }
+        }
+
+        /// <summary>
+        /// A radio button never unchecks itself on a click, so the click toggles it here. The title
+        /// bar is collapsed exactly while the panel is shrunk, so its visibility tells which
+        /// command runs.
+        /// </summary>
+        private void ExpendPanelButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (vm.SenserPanelTitleBarVisibility == Visibility.Visible)
+            {
+                ExpendPanelButton.IsChecked = true;
+                vm.ExpendCheckedCommand.Execute(sender);
+            }
+            else
+            {
+                ExpendPanelButton.IsChecked = false;
+                vm.ExpendUnCheckedCommand.Execute(sender);
             }
         }
     }

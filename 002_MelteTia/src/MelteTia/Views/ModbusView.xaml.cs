@@ -28,8 +28,8 @@ namespace MelteTia.Views
 
             vm.UnitSelectedModeChanged += (object sender, EventArgs e) =>
             {
-                // ControlPanal holds the measurement, zeroing, AC and DC controls and starts at
-                // Height 0. Each mode change replays the reveal from 0 to 66.
+                // ControlPanal holds the control panel, the measurement, zeroing, AC and DC
+                // controls and starts at Height 66. Each mode change replays the reveal from 0 to 66.
                 UIAnimation.DoubleAnimation(ControlPanal, HeightProperty, 0, 66, new TimeSpan(0, 0, 0, 0, 150));
             };
             vm.SensorAdded += (object sender, EventArgs e) =>
@@ -82,6 +82,25 @@ namespace MelteTia.Views
             if (vm != null && vm.SizeChangedCommand.CanExecute(null))
             {
                 vm.SizeChangedCommand.Execute(sender);
+            }
+        }
+
+        /// <summary>
+        /// A radio button never unchecks itself on a click, so the click toggles it here. The title
+        /// bar is collapsed exactly while the panel is shrunk, so its visibility tells which
+        /// command runs.
+        /// </summary>
+        private void ExpendPanelButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (vm.SenserPanelTitleBarVisibility == Visibility.Visible)
+            {
+                ExpendPanelButton.IsChecked = true;
+                vm.ExpendCheckedCommand.Execute(sender);
+            }
+            else
+            {
+                ExpendPanelButton.IsChecked = false;
+                vm.ExpendUnCheckedCommand.Execute(sender);
             }
         }
     }
