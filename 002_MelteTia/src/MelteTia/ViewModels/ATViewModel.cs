@@ -613,15 +613,15 @@ namespace MelteTia.ViewModels
     public void InitialSeries()
     {
       Plot.BeginInit();
-      Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Bottom;
+      Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Inner;
       Plot.Axis.X.TextVisibility = Visibility.Collapsed;
       Plot.Axis.X.Color = Brushes.DarkGray;
       // The X axis runs from -120 (oldest) to 0 (newest), with a tick every 12 samples.
       Plot.Axis.X.SetAxis(0, -120, 12);
 
-      Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Left;
+      Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Inner;
       Plot.Axis.Y.MajorUnitLineLength = 3;
-      Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Count;
+      Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outter;
       Plot.Axis.Y.Color = Brushes.DarkGray;
       Plot.Axis.Y.HorizontalTextAlignment = HorizontalAlignment.Left;
       Plot.Axis.Y.TextFormat = "F3";

@@ -131,7 +131,7 @@ namespace MelteTia.ViewModels
         /// </summary>
         public void InitialMeasurement()
         {
-            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Button;
+            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.X.Max = 0;
             Plot.Axis.X.Min = -30;
             Plot.Axis.X.Index = 3;
@@ -139,9 +139,9 @@ namespace MelteTia.ViewModels
             Plot.Axis.X.Color = Brushes.DarkGray;
 
 
-            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Left;
+            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.Y.MajorUnitLineLength = 3;
-            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Index_Amount;
+            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outter;
             Plot.Axis.Y.Color = Brushes.DarkGray;
             Plot.Axis.Y.HorizontalTextAlignment = HorizontalAlignment.Left;
             Plot.Axis.Y.TextFormat = "F3";

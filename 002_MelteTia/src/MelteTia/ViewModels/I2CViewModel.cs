@@ -684,13 +684,13 @@ namespace MelteTia.ViewModels
 
             Plot.BeginInit();
             // The X axis spans 0 down to -30 in steps of 3, matching the 31-point sample window.
-            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Bottom;
+            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.X.TextVisibility = Visibility.Collapsed;
             Plot.Axis.X.Color = Brushes.DarkGray;
             Plot.Axis.X.SetAxis(0, -30, 3);
-            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Right;
+            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Outter;
             Plot.Axis.Y.MajorUnitLineLength = 3;
-            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outside;
+            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outter;
             Plot.Axis.Y.Color = Brushes.DarkGray;
             Plot.Axis.Y.HorizontalTextAlignment = HorizontalAlignment.Left;
             Plot.Axis.Y.TextFormat = "F3";

@@ -604,14 +604,14 @@ namespace MelteTia.ViewModels
             // The X axis spans -30 to 0 with a step of 3, which matches the sample window: the
             // newest point sits at X = 0 and older ones shift left by 1.
             Plot.BeginInit();
-            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Bottom;
+            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.X.TextVisibility = Visibility.Hidden;
             Plot.Axis.X.Color = Brushes.DarkGray;
             Plot.Axis.X.SetAxis(0, -30, 3);
 
-            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Left;
+            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.Y.MajorUnitLineLength = 3;
-            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.FixCount;
+            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outter;
             Plot.Axis.Y.Color = Brushes.DarkGray;
             Plot.Axis.Y.HorizontalTextAlignment = HorizontalAlignment.Left;
             Plot.Axis.Y.TextFormat = "F3";
