@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using System.Collections.Generic;
-using DalroZo.Graphic.Plot;
+using static DalroZo.Graphic.Plot;
 
 namespace DalroZo.Graphic
 {
