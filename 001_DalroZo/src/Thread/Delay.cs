@@ -66,6 +66,7 @@ namespace Thread
         public Timer()
         {
             dispatcherTimer = new DispatcherTimer();
+            dispatcherTimer.Tick += Timer_Code;
             _isStart = false;
         }
 

@@ -98,12 +98,13 @@ namespace DalroZo.Libraries.ObservableClass
         // remove Item of the List 
         public new bool Remove(T item)
         {
+            int index = IndexOf(item);
             bool result = base.Remove(item);
             if (result)
             {
-                // The Remove event carries no index; with duplicates only the first match is
-                // removed.
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));
+                // The Remove event carries the index WPF requires; with duplicates only the first
+                // match is removed.
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
             }
             return result;
         }
@@ -120,10 +121,7 @@ namespace DalroZo.Libraries.ObservableClass
         // remove last item of the List 
         public new void RemoveLast()
         {
-            // With duplicates Remove takes the first equal item, which may not be the last
-            // element.
-            T item = this[Count - 1];
-            this.Remove(item);
+            this.RemoveAt(Count - 1);
         }
 
         // remove Index to remove an item of the List 
