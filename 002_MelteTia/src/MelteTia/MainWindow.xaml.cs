@@ -2,7 +2,6 @@ using IO.Meter;
 using IO.PowerSupply.EX_Teck;
 using System.Windows;
 using System.Windows.Input;
-using MelteTia.Helper;
 using MelteTia.Models;
 using MelteTia.ViewModels;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using TerminalCore;
+using static MelteTia.Models.TerminalCore;
 
 namespace MelteTia.Models
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using TerminalCore;
+using static MelteTia.Models.TerminalCore;
 
 namespace MelteTia.Models
 {

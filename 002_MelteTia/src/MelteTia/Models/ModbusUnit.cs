@@ -5,7 +5,7 @@ using System.Windows.Data;
 using IO.Evnevio.DWCS;
 using DalroZo.Graphic;
 using DalroZo.Libraries.ObservableClass;
-using TerminalCore;
+using static MelteTia.Models.TerminalCore;
 
 namespace MelteTia.Models
 {

@@ -1,5 +1,5 @@
 using System;
-using TerminalCore;
+using static MelteTia.Models.TerminalCore;
 
 namespace MelteTia.Models
 {

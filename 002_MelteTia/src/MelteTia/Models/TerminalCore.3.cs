@@ -1,6 +1,4 @@
 using IO;
-using IO.Evnevio.Examples.BaseExample;
-using IO.Evnevio.Extension;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,9 +7,7 @@ using System.Management;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
-using DalroZo.Libraries.FileControl;
 using DalroZo.Libraries.ObservableClass;
-using MelteTia.Messages.Modbus_Messages;
 using MelteTia.UserControls;
 
 namespace MelteTia.Models

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Threading;
 using DalroZo;
 using DalroZo.Libraries.ObservableClass;
-using MelteTia.Interface;
 
 namespace MelteTia.Models
 {

@@ -8,7 +8,6 @@ using DalroZo;
 using DalroZo.Graphic;
 using DalroZo.Libraries;
 using MelteTia.Models;
-using MelteTia.Models.Agent;
 using TC = MelteTia.Models.TerminalCore;
 
 

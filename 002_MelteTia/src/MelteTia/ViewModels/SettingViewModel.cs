@@ -8,7 +8,7 @@ using System.Management;
 using System.Windows;
 using System.Windows.Controls;
 using DalroZo.Libraries.ObservableClass;
-using MelteTia.IO;
+using IO;
 using MelteTia.Models;
 
 namespace MelteTia.ViewModels
@@ -96,7 +96,7 @@ namespace MelteTia.ViewModels
         public void RefreshCOMList()
         {
             string[] comlist = SerialPort.GetPortNames();
-            var r = MelteTia.IO.BaseSerialPort.GetPortsInfomation();
+            var r = IO.BaseSerialPort.GetPortsInfomation();
             ComList.Clear();
             bool flag;
             foreach (var i in comlist)

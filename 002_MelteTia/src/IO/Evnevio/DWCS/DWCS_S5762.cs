@@ -1,5 +1,4 @@
 using IO.Evnevio;
-using IO.Evnevio.Thread;
 using System;
 using System.Collections.Generic;
 using System.Linq;
