@@ -40,7 +40,7 @@ namespace IO.Meter
         }
         /// <summary>
         /// Collects bytes until a carriage return and drops NUL characters. It then publishes the
-        /// whole line in Powerstr and raises PowerReadCheck for the waiting method.
+        /// whole line in Powerstr and Recieved and raises PowerReadCheck for the waiting method.
         /// </summary>
         protected virtual void SerialPort_DataRecieved(object sender, EventArgs e)
         {
@@ -49,6 +49,7 @@ namespace IO.Meter
                 if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }
                 PowerReadCheck = true;
                 Powerstr = Buffer;
+                _Recieved = Buffer;
                 Buffer = "";
             }
         }

@@ -608,7 +608,7 @@ namespace MelteTia.Models
                         case CommandMode_t.BaudRate:
                             BaudRateMode = TargetBaudRate;
                             if(OnBaudRateChanged != null)
-                                OnBaudRateChanged.BeginInvoke(TargetBaudRate, EventArgs.Empty, null, null);
+                                OnBaudRateChanged.BeginInvoke(port.BaudRate, EventArgs.Empty, null, null);
                             break;
                         case CommandMode_t.Buff:
                             ConvertBuff(str);

@@ -895,6 +895,11 @@ namespace MelteTia.Models
             I2CUnits = new LinkedList<ModbusUnit>();
         }
 
+        public void I2CRemoveUnit(byte address)
+        {
+            I2CUnits.Remove(FindUnit(address));
+        }
+
         public void Init_I2C()
         {
             // Lists every address from 0x10 to 0xEF, skipping those whose high nibble is 0 or F:

@@ -253,6 +253,10 @@ namespace MelteTia.Models
             }
             set
             {
+                if(_RecordPeriodIndex == null)
+                {
+                    _RecordPeriodIndex = SettingFile["DataRecord"]["Period"][0];
+                }
                 // Changing the period saves the settings file at once, unlike RecordLocation,
                 // which waits for a later SaveFile.
                 if( _RecordPeriodIndex.Data!=value)
@@ -538,7 +542,7 @@ namespace MelteTia.Models
         bool _EnAutoPlugInDetect = true;
         bool _EnTemp = true;
         byte Currentaddress = 1;
-        byte maxAddress = 8;
+        byte maxAddress = 16;
 
 
         public CMDFlagList cmdFlags = new CMDFlagList();

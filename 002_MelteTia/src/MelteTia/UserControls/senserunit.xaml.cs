@@ -284,14 +284,16 @@ namespace MelteTia.UserControls
         public event EventHandler DisConnected;
         public event EventHandler Connected;
         /// <summary>
-        /// The visual states in connection order. The IsConnected callback maps each one to a brush
-        /// and an opacity.
+        /// The visual states in connection order. The IsConnected callback maps the first three to a
+        /// brush and an opacity.
         /// </summary>
         public enum Status_t
         {
             DisConnected,
             Connecting,
-            Connected
+            Connected,
+            TimeOut,
+            Unknow
         }
         public Status_t IsConnected
         {

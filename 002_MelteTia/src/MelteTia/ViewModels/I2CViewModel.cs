@@ -328,7 +328,7 @@ namespace MelteTia.ViewModels
                     // stay in step.
                     Plot.Series.Clear();
                     UnitPanel.Clear();
-                    Core.ModbusClearUnit();
+                    Core.I2CClearUnit();
                     SetEditMode(false);
                 }
             }, null);
@@ -401,7 +401,7 @@ namespace MelteTia.ViewModels
                 Core.ModbusUnitListPropertyChanged += Core_ModbusUnitListPropertyChanged;
 
 
-                if (Core.AutoPlugInBaudRateMode != TerminalCore.AutoPlugInMode_t.NaN)
+                if (Core.AutoPlugInBaudRateMode != 0)
                 {
                     PodcastControlPanel.BaudRate.IsEnabled = false;
                     // The combo index is the auto-plug-in mode minus one, so a mode of 1 selects
@@ -1279,7 +1279,7 @@ namespace MelteTia.ViewModels
                         addresslist.Add(new KeyValuePair<string, byte>(radio_unit.AddressText, radio_unit.SlaveAddress));
 
                     UnitPanel.Remove(radio_unit);
-                    Core.RemoveUnit(radio_unit.SlaveAddress, radio_unit.BaudRate);
+                    Core.I2CRemoveUnit(radio_unit.SlaveAddress);
                     if (UnitPanel.Count < 1)
                     {
                         SetEditMode(false);

@@ -940,7 +940,7 @@ namespace MelteTia.ViewModels
             MultiBinding mb = new MultiBinding();
             CustomMultiConverter<Visibility> cc = new CustomMultiConverter<Visibility>();
             // A series is visible when its tile is selected or podcast mode is on, and the unit's
-            // status is not Null. Fewer than three values, or values of the wrong type, hide it.
+            // status is not Unknow. Fewer than three values, or values of the wrong type, hide it.
             cc.converterFunc = new Func<object[], Visibility>((obs) =>
             {
                 if (obs.Length > 2)
@@ -952,7 +952,7 @@ namespace MelteTia.ViewModels
                         bool podcastmode = (bool)obs[2];
                         if (IsSelected || podcastmode)
                         {
-                            if (IsConnected != SenserUnit.Status_t.Null)
+                            if (IsConnected != SenserUnit.Status_t.Unknow)
                             {
                                 return Visibility.Visible;
                             }
@@ -990,7 +990,7 @@ namespace MelteTia.ViewModels
             p.SetBinding(SenserUnit.ScaleXProperty, new Binding("ScaleX2") { Source = this });
             p.SetBinding(SenserUnit.ScaleYProperty, new Binding("ScaleY2") { Source = this });
             #region Event Set
-            // Clicks are ignored in edit mode. A click on a unit with Null status only moves it to
+            // Clicks are ignored in edit mode. A click on a unit with Unknow status only moves it to
             // Connecting. Shift selects the range between the previous and the current unit,
             // inclusive. With no earlier selection IndexOf gives -1, so the range starts at the
             // first unit. Ctrl keeps the other selections. Clicking the selected unit again
@@ -1005,7 +1005,7 @@ namespace MelteTia.ViewModels
                 {
                     PreviusSelectedUnit = SelectedUnit;
                 }
-                if (cb.IsConnected == SenserUnit.Status_t.Null)
+                if (cb.IsConnected == SenserUnit.Status_t.Unknow)
                 {
                     cb.IsConnected = SenserUnit.Status_t.Connecting;
                     return;

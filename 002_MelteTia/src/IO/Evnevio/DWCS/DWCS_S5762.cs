@@ -73,7 +73,7 @@ namespace IO.Evnevio.DWCS
         public byte SlaveAddress
         {
             get { return _slaveaddr; }
-            set { }
+            set { _slaveaddr = value; }
         }
 
         private OperationMode_t _operationMode;
@@ -163,12 +163,12 @@ namespace IO.Evnevio.DWCS
         }
 
         /// <summary>
-        /// Writes 0x0000 to register 0x0020.
+        /// Writes mode (0 DC, 1 AC) to register 0x0020.
         /// </summary>
         public bool ModbusCurrentMode(byte Addr, CurrentMode_t mode)
         {
             DateTime dt;
-            byte[] sbyte_modbus = new byte[] { Addr, 0X06, 0X00, 0X20, 0x00, 0x00 };
+            byte[] sbyte_modbus = new byte[] { Addr, 0X06, 0X00, 0X20, 0x00, (byte)mode };
             crcbox = ModbusWrite(sbyte_modbus);//释放命令
             dt = DateTime.Now;
             while ((DateTime.Now - dt).TotalMilliseconds < CommandWaitTime)
@@ -513,7 +513,7 @@ namespace IO.Evnevio.DWCS
         protected string str = "";
         /// <summary>
         /// Text receive handler. It collects chunks until a '\n' has arrived, then hands the whole
-        /// text to str and sets RxIf. Lines that arrive in one chunk are handed over together, and
+        /// text to str and Recieved and sets RxIf. Lines that arrive in one chunk are handed over together, and
         /// callers use only the text before the first '\r'.
         /// </summary>
         protected virtual void ATSerialPort_DataRecieved(Object sender, EventArgs e)
@@ -527,6 +527,7 @@ namespace IO.Evnevio.DWCS
                 }
                 RxIf = true;
                 str = Buffer;
+                _Recieved = Buffer;
                 Buffer = "";
             }
         }

@@ -54,7 +54,7 @@ namespace IO.PowerSupply.EX_Teck
                 Buffer += this.ReadExisting;
                 if (Buffer.Contains('\n'))
                 {
-                    Powerstr = Buffer; Buffer = "";
+                    Powerstr = Buffer; _Recieved = Buffer; Buffer = "";
                     PowerReadCheck = true;
                 }
             }

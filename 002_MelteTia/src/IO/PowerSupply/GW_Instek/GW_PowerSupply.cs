@@ -137,7 +137,7 @@ namespace IO.PowerSupply.GW_Instek
         {
             // A reply ends at a line feed. NUL characters are dropped before the line is
             // published.
-            if ((Buffer += this.ReadExisting).Contains("\n")) { if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }PowerReadCheck = true; Powerstr = Buffer; Buffer = ""; }
+            if ((Buffer += this.ReadExisting).Contains("\n")) { if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }PowerReadCheck = true; Powerstr = Buffer; _Recieved = Buffer; Buffer = ""; }
         }
         /// <summary>
         /// Strips the sign characters, parses, then restores the sign, e.g. "-1.250" gives -1.25.
