@@ -7,10 +7,8 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Threading;
 using static MelteTia.Models.TerminalCore;
-using IO.Evnevio.ModbusClass;
 using System.ComponentModel;
 using Files;
-using DalroZo.Frameworks.MVVM;
 using MelteTia.UserControls;
 using DalroZo.Libraries.ObservableClass;
 using IO;
@@ -610,7 +608,7 @@ namespace MelteTia.Models
                         case CommandMode_t.BaudRate:
                             BaudRateMode = TargetBaudRate;
                             if(OnBaudRateChanged != null)
-                                OnBaudRateChanged.BeginInvoke(TargetBaudRate, EventArgs.Empty, null, null);
+                                OnBaudRateChanged.BeginInvoke(port.BaudRate, EventArgs.Empty, null, null);
                             break;
                         case CommandMode_t.Buff:
                             ConvertBuff(str);
