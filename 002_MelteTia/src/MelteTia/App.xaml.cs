@@ -1,4 +1,5 @@
 using System.Windows;
+using MelteTia.Models;
 
 namespace MelteTia
 {
@@ -7,5 +8,16 @@ namespace MelteTia
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// Recording stops first, which closes the record file, then the port is closed.
+        /// </summary>
+        private void Application_Exit(object sender, ExitEventArgs e)
+        {
+            if (TerminalCore.Instance.EnRecord)
+            {
+                TerminalCore.Instance.EnRecord = false;
+            }
+            TerminalCore.Instance.ClosePort();
+        }
     }
 }
