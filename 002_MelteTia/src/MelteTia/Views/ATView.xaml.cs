@@ -116,6 +116,16 @@ namespace MelteTia.Views
             }
         }
 
+        private void ComboBaudRate_DropDownClosed(object sender, EventArgs e)
+        {
+            // Only a closed drop-down sends AT+BR, so a baud rate the sensor reports back
+            // (BaudRateSelectedIndex set by the view model) sends nothing.
+            if (vm != null && vm.BaudRateCommmand.CanExecute(null))
+            {
+                vm.BaudRateCommmand.Execute(sender);
+            }
+        }
+
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             Core.IsConnected.PropertyChanged -= IsConnected_PropertyChanged;

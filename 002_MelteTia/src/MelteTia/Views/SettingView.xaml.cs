@@ -27,8 +27,8 @@ namespace MelteTia.Views
         {
             InitializeComponent();
             Init_PopUp();
-            // Read once here; if no DataContext is set yet, vm stays null and the Loaded and
-            // SizeChanged handlers do nothing.
+            // Read once here: the XAML creates the SettingViewModel DataContext, so it exists
+            // after InitializeComponent (Init_PopUp above binds to it too).
             vm = this.DataContext as SettingViewModel;
         }
 
@@ -210,6 +210,24 @@ namespace MelteTia.Views
         {
             if (vm != null && vm.LoadedCommand.CanExecute(null))
                 vm.LoadedCommand?.Execute(sender);
+        }
+
+        private void comboCOM_DropDownOpened(object sender, EventArgs e)
+        {
+            if (vm != null && vm.COMDropDownOpenedCommand.CanExecute(null))
+                vm.COMDropDownOpenedCommand?.Execute(sender);
+        }
+
+        private void comboCOM_DropDownClosed(object sender, EventArgs e)
+        {
+            if (vm != null && vm.COMDropDownClosedCommand.CanExecute(null))
+                vm.COMDropDownClosedCommand?.Execute(sender);
+        }
+
+        private void LanguageBox_DropDownClosed(object sender, EventArgs e)
+        {
+            if (vm != null && vm.LanguageBox_DropDownClosedCommand.CanExecute(null))
+                vm.LanguageBox_DropDownClosedCommand?.Execute(sender);
         }
     }
 
