@@ -328,7 +328,7 @@ namespace MelteTia.ViewModels
                     // stay in step.
                     Plot.Series.Clear();
                     UnitPanel.Clear();
-                    Core.ModbusClearUnit();
+                    Core.I2CClearUnit();
                     SetEditMode(false);
                 }
             }, null);
@@ -401,7 +401,7 @@ namespace MelteTia.ViewModels
                 Core.ModbusUnitListPropertyChanged += Core_ModbusUnitListPropertyChanged;
 
 
-                if (Core.AutoPlugInBaudRateMode != TerminalCore.AutoPlugInMode_t.NaN)
+                if (Core.AutoPlugInBaudRateMode != 0)
                 {
                     PodcastControlPanel.BaudRate.IsEnabled = false;
                     // The combo index is the auto-plug-in mode minus one, so a mode of 1 selects
@@ -684,13 +684,13 @@ namespace MelteTia.ViewModels
 
             Plot.BeginInit();
             // The X axis spans 0 down to -30 in steps of 3, matching the 31-point sample window.
-            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Bottom;
+            Plot.Axis.X.DockMode = AxisPlot.DockMode_t.Inner;
             Plot.Axis.X.TextVisibility = Visibility.Collapsed;
             Plot.Axis.X.Color = Brushes.DarkGray;
             Plot.Axis.X.SetAxis(0, -30, 3);
-            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Right;
+            Plot.Axis.Y.DockMode = AxisPlot.DockMode_t.Outter;
             Plot.Axis.Y.MajorUnitLineLength = 3;
-            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outside;
+            Plot.Axis.Y.MajorUnitMode = AxisPlot.MajorUnitMode_t.Outter;
             Plot.Axis.Y.Color = Brushes.DarkGray;
             Plot.Axis.Y.HorizontalTextAlignment = HorizontalAlignment.Left;
             Plot.Axis.Y.TextFormat = "F3";
@@ -1279,7 +1279,7 @@ namespace MelteTia.ViewModels
                         addresslist.Add(new KeyValuePair<string, byte>(radio_unit.AddressText, radio_unit.SlaveAddress));
 
                     UnitPanel.Remove(radio_unit);
-                    Core.RemoveUnit(radio_unit.SlaveAddress, radio_unit.BaudRate);
+                    Core.I2CRemoveUnit(radio_unit.SlaveAddress);
                     if (UnitPanel.Count < 1)
                     {
                         SetEditMode(false);
