@@ -572,9 +572,9 @@ namespace MelteTia.ViewModels
         // With nothing selected (-1), the index is reset to 0 and no command is sent.
         if (_BaudRateSelectedIndex > -1)
         {
-          // The combo lists the five rates from 9600, so index i is BaudRate_t i + 1 (0 is
-          // Default).
-          Core.cmdFlags.AddMisson(1, Core.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, (TerminalCore.BaudRate_t)(_BaudRateSelectedIndex + 1));
+          // The combo index is cast straight to BaudRate_t, so the list order must match the enum
+          // order.
+          Core.cmdFlags.AddMisson(1, Core.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, (TerminalCore.BaudRate_t)_BaudRateSelectedIndex);
           MessageBox.Show("Re Power the sensor to enabled the changed");
         }
         else
@@ -657,23 +657,23 @@ namespace MelteTia.ViewModels
     private void Core_OnBaudRateChanged(object sender, EventArgs e)
     {
       // The sender carries the baud rate as an int. Rates not listed leave the selection
-      // unchanged; index i is BaudRate_t i + 1, as in BaudRateCommmand.
+      // unchanged, and no rate maps to index 0.
       switch ((int)sender)
       {
         case 9600:
-          BaudRateSelectedIndex = 0;
-          break;
-        case 19200:
           BaudRateSelectedIndex = 1;
           break;
-        case 38400:
+        case 19200:
           BaudRateSelectedIndex = 2;
           break;
-        case 57600:
+        case 38400:
           BaudRateSelectedIndex = 3;
           break;
-        case 125000:
+        case 57600:
           BaudRateSelectedIndex = 4;
+          break;
+        case 125000:
+          BaudRateSelectedIndex = 5;
           break;
         default:
           break;
