@@ -30,6 +30,17 @@ namespace DalroZo.Graphic
             Series = new SeriesList(Axis, canvas);
             // The ratio turns the range into pixels, so it follows every size change.
             grid.SizeChanged += (sender, e) => { Axis.X.Update(); Axis.Y.Update(); };
+            // AxisPlot draws the labels outside the axis range: Y labels left of the Y axis, X
+            // labels below the X axis, and the end labels past the ends. The grid leaves room for
+            // them inside the Plot, sized by the labels' font.
+            Axis.X.FontSize.PropertyChanged += (sender, e) => LeaveLabelRoom();
+            LeaveLabelRoom();
+        }
+
+        private void LeaveLabelRoom()
+        {
+            double size = Axis.X.FontSize.Object;
+            grid.Margin = new Thickness(size * 6, size, size * 2, size * 2);
         }
 
         public class Axis_t
