@@ -144,7 +144,7 @@ namespace MelteTia.ViewModels
         /// </summary>
         ObservableList<KeyValuePair<string, byte>> addresslist = new ObservableList<KeyValuePair<string, byte>>();
         private Visibility _MaskVisibility = Visibility.Collapsed;
-        int maxaddress = 16;
+        int maxaddress = 0;
         /// <summary>
         /// Shared by every sensor tile through binding, so collapsing the list minimizes all tiles
         /// at once.
