@@ -217,11 +217,12 @@ namespace MelteTia.ViewModels
             }
             Plot.Series[MAC].Add(0, current.Current);
             // A point above the current range widens the axis at once with 10% headroom, rounded
-            // to 0.1. For example, 3.47 gives ±3.8 with a step of 0.76.
+            // to 0.1. For example, 3.47 gives ±3.8 with a step of 0.76. current_abs stays the
+            // reading shown below.
             if (current_abs > Plot.Axis.Y.Max)
             {
-              current_abs = Math.Round(current_abs * 1.1, 1);
-              Plot.Axis.Y.SetAxis(current_abs, -current_abs, Math.Round(current_abs * 0.2, 2));
+              double range = Math.Round(current_abs * 1.1, 1);
+              Plot.Axis.Y.SetAxis(range, -range, Math.Round(range * 0.2, 2));
             }
             else
             {
@@ -438,6 +439,7 @@ namespace MelteTia.ViewModels
           if (Plot.Series[MAC].Data.Count < 120)
           {
             MessageBox.Show("No Data To Save!!");
+            Core.IsStart = true;
             return;
           } 
           FileStream fs = new FileStream(saveFileDialog.FileName, System.IO.FileMode.Create);
@@ -457,7 +459,7 @@ namespace MelteTia.ViewModels
           
   
         }
-        // Acquisition restarts after a save and also after a cancelled dialog.
+        // Acquisition restarts after a save, after too few points and after a cancelled dialog.
         Core.IsStart = true;
       });
       #endregion

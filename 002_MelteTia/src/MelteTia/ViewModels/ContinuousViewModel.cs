@@ -188,9 +188,10 @@ namespace MelteTia.ViewModels
                                 {
                                     // Grows the range to 110% of the new peak, rounded to one
                                     // decimal, with major units at a fifth of it. A peak of 12.34
-                                    // gives ±13.6 with a unit of 2.72.
-                                    peak = Math.Round(peak * 1.1, 1);
-                                    Plot.Axis.Y.SetAxis(peak, -peak, Math.Round(peak * 0.2, 2));
+                                    // gives ±13.6 with a unit of 2.72. The peak itself stays
+                                    // the reading shown below.
+                                    double range = Math.Round(peak * 1.1, 1);
+                                    Plot.Axis.Y.SetAxis(range, -range, Math.Round(range * 0.2, 2));
                                 }
                                 else
                                 {
