@@ -264,7 +264,7 @@ namespace Files
 				case Variable.Float:
 					return _Type + "f";
 				case Variable.String:
-					string s = (string)_Type;
+					string s = (string)_Type ?? "";
 					// Backslashes are escaped first so that the backslashes added by the later
 					// escapes are not doubled: the text a"b\ prints as "a\"b\\".
 					if (s.Contains('\\'))

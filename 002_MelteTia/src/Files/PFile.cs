@@ -239,6 +239,7 @@ namespace Files
             }
             catch (Exception)
             {
+                try { Fs.Close(); } catch (Exception) { }
                 return false;
             }
         }
@@ -255,6 +256,8 @@ namespace Files
                 FileStream Fs = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                 StreamReader Sr = new StreamReader(Fs, Encoding.UTF8);
                 string Line = "";
+                try
+                {
                 while ((Line = Sr.ReadLine()) != null) //注释筛查
                 {
                     #region comment_filter
@@ -313,7 +316,11 @@ namespace Files
                     }
                     #endregion
                 }
-                Sr.Close();
+                }
+                finally
+                {
+                    Sr.Close();
+                }
             }
             return false;
         }
@@ -404,7 +411,7 @@ namespace Files
             
             // The first value of every entry must be text, and it becomes the entry name. The
             // remaining values are its data. Otherwise null is returned.
-            if (DataArray.First().Variable != Variable.String)
+            if (DataArray.Count == 0 || DataArray.First().Variable != Variable.String)
             {
                 return null;
             }
@@ -470,11 +477,11 @@ namespace Files
                                     return new Node(Convert.ToBoolean(tempDataLine[1]));
  
                                 case "int32":
-                                case "int64":
                                 case "Int32":
                                 case "Int":
                                 case "int":
                                     return new Node(Convert.ToInt32(tempDataLine[1]));
+                                case "int64":
                                 case "Int64":
                                     return new Node(Convert.ToInt64(tempDataLine[1]));
 
@@ -551,13 +558,13 @@ namespace Files
                     }
                 }
 
-                // A single leading minus is accepted, and the same size rule applies.
+                // A single leading minus is accepted; values below the Int32 range become long.
                 if (Data.Count(f => f == '-') == 1 && Data.First() == '-' && Data.Trim('-').All(char.IsDigit))
                 {
                     try
                     {
                         long TempDigit = Convert.ToInt64(Data);
-                        return TempDigit < 65535 ? new Node((int)TempDigit) : new Node(TempDigit);
+                        return TempDigit >= int.MinValue ? new Node((int)TempDigit) : new Node(TempDigit);
                     }
                     catch (Exception)
                     {
@@ -581,17 +588,17 @@ namespace Files
 
                 #region Unit_Verify
                 string DataFormat = Data.Trim(' ');                
-                if (DataFormat.ElementAt(0) == '0')
+                if (DataFormat.Length > 1 && DataFormat.ElementAt(0) == '0')
                 {
                     if (DataFormat.ElementAt(1) == 'X' || DataFormat.ElementAt(1) == 'x')//十六進位
                     {
                         try
                         {
                             String[] Temp = DataFormat.Split(DataFormat.ElementAt(1));
-                            // Hex is parsed as int and then widened, so "0x1A" gives 26 tagged
+                            // Hex is parsed as uint and then widened, so "0x1A" gives 26 tagged
                             // Hex. More than eight hex digits fails the parse, and the token stays
                             // text.
-                            return new Node((long)int.Parse(Temp[1], System.Globalization.NumberStyles.HexNumber), Variable.Hex);
+                            return new Node((long)uint.Parse(Temp[1], System.Globalization.NumberStyles.HexNumber), Variable.Hex);
                         }
                         catch (Exception)
                         { }
