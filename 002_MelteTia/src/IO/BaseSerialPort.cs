@@ -157,9 +157,10 @@ namespace IO
 		/// <param name="e"></param>
 		protected virtual void OnDataRecieved(EventArgs e)
 		{
-			// Handlers run on a thread-pool thread without being awaited; BeginInvoke needs
-			// DataRecieved to hold a single handler.
-			DataRecieved?.BeginInvoke(this, e, null, null);
+			// Handlers run on a thread-pool thread without being awaited; BeginInvoke takes a
+			// single handler, so each one is started on its own.
+			foreach (EventHandler handler in DataRecieved?.GetInvocationList() ?? new Delegate[0])
+				handler.BeginInvoke(this, e, null, null);
 		}
 		/// <summary>
 		/// 清除事件
@@ -243,9 +244,9 @@ namespace IO
 				{
 					string caption = s.ToString();
 					string[] ss = caption.Split('(');
-					// Key is the full caption, value the text after its first '(' with the closing
+					// Key is the full caption, value the text after its last '(' with the closing
 					// bracket trimmed: "USB Serial Device (COM3)" gives COM3.
-					result.AddLast(new KeyValuePair<string, string>(caption, ss[1].TrimEnd(')')));
+					result.AddLast(new KeyValuePair<string, string>(caption, ss[ss.Length - 1].TrimEnd(')')));
 				}
 			}
 			return result.ToArray();
@@ -335,8 +336,9 @@ namespace IO
 						byte[] _data = new byte[len];
 						Buffer.BlockCopy(buffer, 0, _data, 0, len);
 						this._dataReceived = _data;
-						foreach (var c in this._dataReceived)
-							this.RxBuffer.Enqueue(c);
+						lock (lockObject)
+							foreach (var c in this._dataReceived)
+								this.RxBuffer.Enqueue(c);
 						OnDataRecieved(EventArgs.Empty);
 						Listen();//循环监听
 					}
@@ -367,6 +369,9 @@ namespace IO
 		/// <returns>处理结果</returns>
 		public bool Open()
 		{
+			// An open port already has its read loop.
+			if (Port.IsOpen)
+				return true;
 			try
 			{
 				// Open errors are swallowed; the result is taken from IsOpen.
@@ -445,7 +450,7 @@ namespace IO
 
 		public byte[] Read(int offset, int Count)
 		{
-			byte[] buf = new byte[Count];
+			byte[] buf = new byte[offset + Count];
 			// Reads straight from the stream without touching RxBuffer; a short read leaves the
 			// rest zero, and a timeout throws to the caller.
 			Port.BaseStream.Read(buf, offset, Count);
