@@ -438,7 +438,8 @@ namespace IO.Evnevio.DWCS
                 case OperationMode_t.ModbusRTU:
                     BaudRate = 9600;
                     _slaveaddr = 1;
-                    // The parser watchdog is wired only for ModbusRTU.
+                    // The parser watchdog is wired once, for ModbusRTU and I2C.
+                    timer.Tick -= Timer_Tick;
                     timer.Tick += Timer_Tick; ;
                     timer.Interval = new TimeSpan(0, 0, 0, 0, 1);
                     DataRecieved += Modbus_DataRecieved;
@@ -446,6 +447,9 @@ namespace IO.Evnevio.DWCS
                 case OperationMode_t.I2C:
                     BaudRate = 150000;
                     _slaveaddr = 0X53;
+                    timer.Tick -= Timer_Tick;
+                    timer.Tick += Timer_Tick;
+                    timer.Interval = new TimeSpan(0, 0, 0, 0, 1);
                     DataRecieved += I2C_DataRecieved;
                     break;
                 default:
@@ -1506,6 +1510,7 @@ namespace IO.Evnevio.DWCS
                             if (i2C_Masterbox.data.ElementAt(i2creadI) != item)
                             {
                                 SlaveCheck = 0;
+                                break;
                             }
                             CrcCal = CRC(CrcCal, item);
                         }
@@ -1877,11 +1882,11 @@ namespace IO.Evnevio.DWCS
                     var result = new double[3];
                     RxIf = false;
                     byte[] bs = DataBuffer.ToArray();
+                    DataBuffer.Clear();
                     if (bs.Length != 3 * 4)
                     {
                         return new double[0];
                     }
-                    DataBuffer.Clear();
                     for (int i = 0; i < 3; i++)
                     {
                         byte[] temp = new byte[4];
@@ -1895,6 +1900,8 @@ namespace IO.Evnevio.DWCS
                     return result;
                 }
             }
+            RxIf = false;
+            DataBuffer.Clear();
             Thread.Delay.Delaym(5);
             return new double[]{ double.NaN,
                 double.NaN,
@@ -1916,13 +1923,13 @@ namespace IO.Evnevio.DWCS
                     var result = new double[3];
                     RxIf = false;
                     byte[] bs = DataBuffer.ToArray();
+                    DataBuffer.Clear();
                     if (bs.Length != 3 * 4)
                     {
                         return new double[]{ double.NaN,
                 double.NaN,
                 double.NaN };
                     }
-                    DataBuffer.Clear();
                     for (int i = 0; i < 3; i++)
                     {
                         byte[] temp = new byte[4];
@@ -1934,6 +1941,8 @@ namespace IO.Evnevio.DWCS
                     return result;
                 }
             }
+            RxIf = false;
+            DataBuffer.Clear();
             Thread.Delay.Delaym(5);
             return new double[]{ double.NaN,
                 double.NaN,
