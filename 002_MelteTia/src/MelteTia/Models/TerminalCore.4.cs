@@ -40,6 +40,7 @@ namespace MelteTia.Models
                 Continuous = new Continuous_t();
                 AT = new AT_t();
                 Modbus = new Modbus_t();
+                I2C = new I2C_t();
                 File = new PFile("Language/eng.sub");
                 // The folder must exist before any file under Language is created or saved.
                 if (!Directory.Exists("Language"))
@@ -330,6 +331,7 @@ namespace MelteTia.Models
                                 if (this.i2C_Masterbox.data.ElementAt(this.i2creadI) != RxByte[I])
                                 {
                                     SlaveCheck = 0;
+                                    break;
                                 }
 
                                 this.CrcCal = CRC(this.CrcCal, RxByte[I]);
