@@ -93,6 +93,7 @@ namespace MelteTia.ViewModels
             set
             {
                 _lineThickness = value;
+                OnPropertyChanged(nameof(LineThickness));
             }
         }
         public TerminalCore Core { get; set; } = TerminalCore.Instance;
@@ -918,13 +919,13 @@ namespace MelteTia.ViewModels
 
         }
 
+        private static readonly Random R = new Random();
         /// <summary>
         /// Addresses 1 to 9 get fixed colours. Any other address gets a random colour, so it can
         /// differ between runs.
         /// </summary>
         public SolidColorBrush getColor(MAC_Address_t MAC)
         {
-            Random R = new Random();
             switch(MAC.Address)
             {
                 case 1:
@@ -1028,8 +1029,9 @@ namespace MelteTia.ViewModels
                     }
                     else
                     {
-                        // The single-unit branch reads SelectedUnit, so it must be set before
-                        // podcastmode is assigned false.
+                        // The single-unit branch shows the one selected unit; a Shift range of
+                        // one unit leaves SelectedUnit unset, so it is taken from the panel.
+                        SelectedUnit = UnitPanel.FirstOrDefault(u => u.IsSelected) ?? SelectedUnit;
                         ControlPanelAddressFontSize = 36;
                         SingleAddressControlPanel.Color.Background = SelectedUnit.SensorBrush;
                         SingleAddressControlPanel.Color.BorderOpacity = 0.7;

@@ -76,7 +76,7 @@ namespace MelteTia.ViewModels
         public double LineThickness
         {
             get { return _lineThickness; }
-            set { _lineThickness = value; }
+            set { _lineThickness = value; OnPropertyChanged("LineThickness"); }
         }        
 
         private Plot _Plot = new Plot() { Background = Brushes.Transparent, Foreground = Brushes.White };
@@ -769,12 +769,12 @@ namespace MelteTia.ViewModels
                 }), null);
             }
         }
+        private static readonly Random r = new Random();
         /// <summary>
         /// Addresses 1 to 9 get fixed colors. Any other address gets a random color on each call.
         /// </summary>
         public SolidColorBrush getColor(MAC_Address_t MAC)
         {            
-            Random r = new Random();
             switch (MAC.Address)
             {
                 case 1: return Brushes.Red;                    
@@ -865,8 +865,9 @@ namespace MelteTia.ViewModels
                     }
                     else
                     {
-                        // Single mode reads SelectedUnit without a null check, so this branch
-                        // needs a unit to be selected when podcastmode is set to false.
+                        // Single mode shows the one selected unit; a Shift range of one unit
+                        // leaves SelectedUnit unset, so it is taken from the panel.
+                        SelectedUnit = UnitPanel.FirstOrDefault(item => item.IsSelected) ?? SelectedUnit;
                         ControlPanelAddressFontSize = 36;
                         SingleAddressControlPanel.Color.Background = SelectedUnit.SensorBrush;
                         SingleAddressControlPanel.Color.BorderOpacity = 0.7;
