@@ -69,10 +69,10 @@ namespace MelteTia.Views
             // Cancelling the dialog leaves the stored location unchanged.
             if (setRecord.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // Stores the chosen folder relative to the executable's folder: with the
-                // executable in C:\App and C:\App\Rec picked, this gives "Rec". Folders outside it
-                // stay absolute.
-                string myRuningLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+                // Stores the chosen folder relative to the working folder, where the recorder
+                // looks it up: with C:\App current and C:\App\Rec picked, this gives "Rec".
+                // Folders outside it stay absolute.
+                string myRuningLocation = Directory.GetCurrentDirectory() + @"\";
                 string targetFolder = setRecord.SelectedPath.Replace(myRuningLocation, "");
                 // Set before the existence check; the else branch overwrites it with the fallback
                 // before saving.
