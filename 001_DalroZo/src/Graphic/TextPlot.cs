@@ -103,5 +103,10 @@ namespace DalroZo.Graphic
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TextPlot), new FrameworkPropertyMetadata(typeof(TextPlot)));
         }
+        public TextPlot()
+        {
+            // Gives each instance its own list instead of the shared metadata default.
+            Data = new ObservableList<PointF>();
+        }
     }
 }

@@ -121,15 +121,15 @@ namespace DalroZo.Libraries
             BrushP.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
         }
         /// <summary>
-        /// Builds a brush animation whose end value is a linear gradient from the from color to the
-        /// to color at the given angle in degrees.
+        /// Builds a brush animation from the element's current brush to a linear gradient from the
+        /// from color to the to color at the given angle in degrees.
         /// </summary>
         public static void BrushAnimation(FrameworkElement element, DependencyProperty property, SolidColorBrush from, SolidColorBrush to , double angle, TimeSpan duration)
         {
             
             BrushAnimationC brushAnimationC = new BrushAnimationC()
             {
-                From = Brushes.Red,
+                From = element.GetValue(property) as Brush,
                 To = new LinearGradientBrush(from.Color, to.Color, angle),
                 Duration = duration
             };

@@ -64,6 +64,7 @@ namespace MelteTia.Tests.DalroZo
 
             Assert.Equal(new[] { 9, 2 }, list.ToArray());
             Assert.Equal(1, list.IndexOf(2));
+            Assert.Equal(-1, list.IndexOf(7));
             Assert.Equal(9, actions.Count);
             Assert.Equal(NotifyCollectionChangedAction.Replace, actions[8]);
         }

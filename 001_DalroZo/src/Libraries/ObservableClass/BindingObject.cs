@@ -17,11 +17,12 @@ namespace DalroZo.Libraries.ObservableClass
             get { return _object; }
             set
             {
-                // The first assignment while the value is null sets it without raising
-                // PropertyChanged, so bindings miss that change.
+                // While the value is null, only a non-null assignment is a change to raise.
                 if (_object == null)
                 {
                     _object = value;
+                    if (value != null)
+                        this.OnPropertyChanged("Object");
                 }
                 else if (!this._object.Equals(value)) // to property raise the notification
                 {

@@ -5,17 +5,16 @@ using System.Windows.Controls;
 namespace DalroZo.Libraries.ObservableClass
 {
     /// <summary>
-    /// Adapts a delegate to a value converter; with no delegate or a value not of type T it returns
-    /// DoNothing, leaving the target unchanged.
+    /// Adapts a delegate to a value converter; with no delegate or a value not of type T (V going
+    /// back) it returns DoNothing, leaving the other side unchanged.
     /// </summary>
     public class CustomConverter<T, V> : System.Windows.Data.IValueConverter
     {
         public Func<T, V> converterFunc;
         /// <summary>
-        /// The back delegate also takes T, so ConvertBack works only when T and V are the same
-        /// type.
+        /// The back delegate takes the target's V and gives the source's T.
         /// </summary>
-        public Func<T, V> converterBackFunc;
+        public Func<V, T> converterBackFunc;
       
 
 
@@ -32,7 +31,7 @@ namespace DalroZo.Libraries.ObservableClass
 
         public object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
-            if (converterBackFunc != null && value is T typedValue)
+            if (converterBackFunc != null && value is V typedValue)
             {
                 return converterBackFunc(typedValue);
             }

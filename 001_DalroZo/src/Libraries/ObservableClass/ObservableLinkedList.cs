@@ -100,8 +100,8 @@ namespace DalroZo.Libraries.ObservableClass
                 currentNode = currentNode.Next;
                 index++;
             }
-            // A missing item throws instead of returning -1 as IList callers expect.
-            throw new Exception("Out of Index");
+            // A missing item gives -1, as IList callers expect.
+            return -1;
         }
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
