@@ -83,9 +83,9 @@ namespace DalroZo.Graphic
                                     return 5.0;
                             }
                         }
-                    // Returns 0 when no alignment is bound or it is of another type; this is a
-                    // boxed int, not a double.
-                    return 0;
+                    // Returns 0 when no alignment is bound or it is of another type, as a double
+                    // like the other cases.
+                    return 0.0;
                 }
             // A missing or non-double size leaves the target unchanged.
             return System.Windows.Data.Binding.DoNothing;
@@ -128,9 +128,9 @@ namespace DalroZo.Graphic
                                     return 5.0;
                             }
                         }
-                    // Returns 0 when the alignment is missing, as a boxed int like the vertical
+                    // Returns 0 when the alignment is missing, as a double like the vertical
                     // case.
-                    return 0;
+                    return 0.0;
                 }
             return System.Windows.Data.Binding.DoNothing;
         }

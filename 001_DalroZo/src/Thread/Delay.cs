@@ -93,11 +93,12 @@ namespace Thread
 
 
         /// <summary>
-        /// Each Initial overload builds a fresh DispatcherTimer wired to Timer_Code, so each timer
-        /// instance gets the handler only once.
+        /// Each Initial overload stops the current DispatcherTimer and builds a fresh one wired to
+        /// Timer_Code, so each timer instance gets the handler only once.
         /// </summary>
         public void Initial(int seconds)
         {
+            Stop();
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += Timer_Code;
             dispatcherTimer.Interval = new TimeSpan(0, 0, seconds);
@@ -105,6 +106,7 @@ namespace Thread
 
         public void Initial(int minutes, int seconds)
         {
+            Stop();
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += Timer_Code;
             dispatcherTimer.Interval = new TimeSpan(0, minutes, seconds);
@@ -112,6 +114,7 @@ namespace Thread
 
         public void Initial(int minutes, int seconds, int milliseconds)
         {
+            Stop();
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += Timer_Code;
             // The TimeSpan arguments are days, hours, minutes, seconds and milliseconds; (0, 0, 1,

@@ -33,9 +33,9 @@ namespace DalroZo.Libraries.ObservableClass
         }
 
         /// <summary>
-        /// Writes through the IList view always throw, while the public indexer allows them.
+        /// Reads and writes through the IList view go to the public indexer.
         /// </summary>
-        T IList<T>.this[int index] { get => this[index] ; set => throw new NotSupportedException("ReadOnly collection"); }
+        T IList<T>.this[int index] { get => this[index] ; set => this[index] = value; }
        
 
         public void Insert(int index, T item)
@@ -142,8 +142,8 @@ namespace DalroZo.Libraries.ObservableClass
 
         public new Boolean Remove(T item)
         {
-            // A null item is never removed and returns false, even if the list holds a null value.
-            if(item != null)
+            // A null item is removed only when the list holds a null value; otherwise false.
+            if(item != null || Contains(item))
             {
                 Boolean result = base.Remove(item);
                 if (result)

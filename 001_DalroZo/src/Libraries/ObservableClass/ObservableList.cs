@@ -76,8 +76,10 @@ namespace DalroZo.Libraries.ObservableClass
         // Add an item after a specific node
         public new void AddAfter(T node, T newNode)
         {
-            // If node is absent IndexOf gives -1, so the new item goes to index 0.
+            // If node is absent IndexOf gives -1 and this throws, as AddBefore does.
             int index = this.IndexOf(node);
+            if (index < 0)
+                throw new ArgumentOutOfRangeException(nameof(node));
             this.Insert(index + 1, newNode);
         }
 
