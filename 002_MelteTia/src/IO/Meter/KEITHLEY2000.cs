@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using IO;
 using Thread;
@@ -47,10 +48,10 @@ namespace IO.Meter
             if ((Buffer += ReadExisting).Contains('\r'))
             {
                 if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }
-                PowerReadCheck = true;
                 Powerstr = Buffer;
                 _Recieved = Buffer;
                 Buffer = "";
+                PowerReadCheck = true;
             }
         }
         /// <summary>
@@ -85,6 +86,7 @@ namespace IO.Meter
             }
             catch (Exception)
             {
+                Close();
                 return false;
             }
         }
@@ -99,7 +101,7 @@ namespace IO.Meter
                 if (Initial(comPort, 9600))
                 {
                     show.Content = comPort;
-                    if (SignalTest()) { return true; }
+                    if (SignalTest()) { _COM = comPort; return true; }
                 }
             }
             if (this != null && this.IsOpen) { this.Close(); }
@@ -107,6 +109,7 @@ namespace IO.Meter
         }
         public virtual bool SignalTest()
         {
+            PowerReadCheck = false;
             Write("*IDN?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -148,6 +151,7 @@ namespace IO.Meter
             }
             // Gives the instrument a second to switch before the configuration is read back.
             Delay.Delaym(1000);
+            PowerReadCheck = false;
             this.Write(":CONF?\r\n");
             DateTime st = DateTime.Now; this.RxBuffer.Clear();
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -188,6 +192,7 @@ namespace IO.Meter
         }
         public double Read()
         {
+            PowerReadCheck = false;
             this.Write(":READ?\r\n");
             DateTime st = DateTime.Now;
             this.RxBuffer.Clear();
@@ -196,9 +201,9 @@ namespace IO.Meter
                 if (PowerReadCheck)
                 {
                     PowerReadCheck = false;
-                    // Parses the text before the first carriage return with the current culture.
+                    // Parses the text before the first carriage return with the invariant culture.
                     // Returns NaN on a parse failure or a timeout.
-                    try { return Convert.ToDouble(Powerstr.Split('\r')[0]); }
+                    try { return Convert.ToDouble(Powerstr.Split('\r')[0], CultureInfo.InvariantCulture); }
                     catch (Exception) { return double.NaN; }
                 }
             }
