@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -47,8 +48,8 @@ namespace IO.PowerSupply.EX_Teck
         /// </summary>
         protected virtual void SerialPort_DataRecieved(object sender, EventArgs e)
         {
-            // Outside a command, incoming data is not read into Buffer. A reply ends at a line
-            // feed.
+            // Outside a command, incoming data and any partial line are dropped, so a late reply
+            // cannot answer the next command. A reply ends at a line feed.
             if (CMDStart)
             {
                 Buffer += this.ReadExisting;
@@ -58,6 +59,7 @@ namespace IO.PowerSupply.EX_Teck
                     PowerReadCheck = true;
                 }
             }
+            else { Buffer = ""; _ = this.BytesRecieved; }
         }
         //
         //功能
@@ -93,6 +95,7 @@ namespace IO.PowerSupply.EX_Teck
             }
             catch (Exception)
             {
+                Close();
                 return false;
             }
         }
@@ -104,7 +107,7 @@ namespace IO.PowerSupply.EX_Teck
                 if (Initial(comPort, 9600))
                 {
                     show.Content = comPort;
-                    if (SignalTest()) { return true; }
+                    if (SignalTest()) { _COM = comPort; return true; }
                 }
             }
             if (this != null && this.IsOpen) { this.Close(); }
@@ -157,7 +160,7 @@ namespace IO.PowerSupply.EX_Teck
                 if (cS > 30) { cS = (byte)(cS - 30); }
                 this.SetStep(cS);
             };
-            if (Current < 0) { MessageBox.Show("Min Current is 1A"); return; }
+            if (Current < 1) { MessageBox.Show("Min Current is 1A"); return; }
             // Currents up to 30 A use files 1 (60 Hz) and 2 (50 Hz); 31 to 40 A use files 3 and 4.
             // Any other frequency or current shows a message and sends nothing further.
             if (Current >= 0 && Current <= 30)
@@ -188,7 +191,7 @@ namespace IO.PowerSupply.EX_Teck
             if (amp > 40) { amp = 40; }
             else if (amp < 1) { amp = 1; }
             CMDStart = true;
-            Write("add gnd," + amp.ToString("F2")+",5,150,0,500,78,"+ Frequency + "\r\n");
+            Write("add gnd," + amp.ToString("F2", CultureInfo.InvariantCulture)+",5,150,0,500,78,"+ Frequency + "\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
             {
@@ -295,7 +298,7 @@ namespace IO.PowerSupply.EX_Teck
             try
             {
                 string[] sArr = s.Split(',');
-                return Convert.ToDouble(sArr[3]);
+                return Convert.ToDouble(sArr[3], CultureInfo.InvariantCulture);
             }
             catch (Exception) { MessageBox.Show("Data Error");return 0; }
         }
@@ -318,10 +321,10 @@ namespace IO.PowerSupply.EX_Teck
                     // second comma field.
                     if (Powerstr.Contains("7742"))
                     {
+                        CMDStart = false;
                         string[] sArr = Powerstr.Split(',');
                         _prototype = sArr[1];
 
-                        CMDStart = false;
                         return true;
                     }
                     else
