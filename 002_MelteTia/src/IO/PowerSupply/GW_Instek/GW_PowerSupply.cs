@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,6 +15,7 @@ namespace IO.PowerSupply.GW_Instek
     {
         public override bool SignalTest()
         {
+            PowerReadCheck = false;
             this.Write("*IDN?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -44,6 +46,7 @@ namespace IO.PowerSupply.GW_Instek
     {
         public override bool SignalTest()
         {
+            PowerReadCheck = false;
             this.Write("*IDN?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -76,6 +79,7 @@ namespace IO.PowerSupply.GW_Instek
     {
         public override bool SignalTest()
         {
+            PowerReadCheck = false;
              this.Write("*IDN?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -137,7 +141,7 @@ namespace IO.PowerSupply.GW_Instek
         {
             // A reply ends at a line feed. NUL characters are dropped before the line is
             // published.
-            if ((Buffer += this.ReadExisting).Contains("\n")) { if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }PowerReadCheck = true; Powerstr = Buffer; _Recieved = Buffer; Buffer = ""; }
+            if ((Buffer += this.ReadExisting).Contains("\n")) { if (Buffer.Contains('\0')) { Buffer = Buffer.Replace("\0", ""); }Powerstr = Buffer; _Recieved = Buffer; Buffer = ""; PowerReadCheck = true; }
         }
         /// <summary>
         /// Strips the sign characters, parses, then restores the sign, e.g. "-1.250" gives -1.25.
@@ -151,7 +155,7 @@ namespace IO.PowerSupply.GW_Instek
             {
                 if (data.Contains('+')) { data = data.Replace("+", ""); }
                 else if (data.Contains('-')) { negitive = true; data = data.Replace("-", ""); }
-                s = Convert.ToDouble(data.Replace("\r\n", ""));
+                s = Convert.ToDouble(data.Replace("\r\n", ""), CultureInfo.InvariantCulture);
                 if (negitive) { s = -s; }
                 return s;
             }
@@ -193,6 +197,7 @@ namespace IO.PowerSupply.GW_Instek
             }
             catch (Exception)
             {
+                Close();
                 return false;
             }
         }
@@ -201,6 +206,7 @@ namespace IO.PowerSupply.GW_Instek
         /// </summary>
         public virtual bool Output(bool status)
         {
+            PowerReadCheck = false;
             if (status)
             {
                 // Sets and queries in one line, so the reply reports the state actually reached.
@@ -238,7 +244,7 @@ namespace IO.PowerSupply.GW_Instek
                 if(Initial(comPort,9600))
                 {
                     show.Content = comPort;
-                    if (SignalTest()) { return true; }
+                    if (SignalTest()) { _COM = comPort; return true; }
                 }
             }
             if (this != null && this.IsOpen) { this.Close(); }
@@ -249,6 +255,7 @@ namespace IO.PowerSupply.GW_Instek
         /// </summary>
         public virtual bool SignalTest()
         {
+            PowerReadCheck = false;
             this.Write("*IDN?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -279,13 +286,14 @@ namespace IO.PowerSupply.GW_Instek
 
         public virtual bool APPLY(double Voltage,double Current)
         {
-            // Current is clamped to 0..75 A before sending. The clamped value is what the readback
-            // is compared with and what ApplyValue stores. Voltage is sent as given.
+            // Current is clamped to 0..75 A before sending. The clamped value is what ApplyValue
+            // stores; the readback is compared with the values as sent. Voltage is sent as given.
             if (Current > 75) { Current = 75; }
             else if(Current<0) { Current = 0; }
             // Both values go out with three decimals, e.g. 12.5 V and 3 A become "APPL
             // 12.500,3.000;APPL?".
-            string VSet = Voltage.ToString("F3");string ISet = Current.ToString("F3");
+            string VSet = Voltage.ToString("F3", CultureInfo.InvariantCulture);string ISet = Current.ToString("F3", CultureInfo.InvariantCulture);
+            PowerReadCheck = false;
             this.Write("APPL "+ VSet+ "," + ISet + ";APPL?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
@@ -297,7 +305,8 @@ namespace IO.PowerSupply.GW_Instek
                     {
                         string[] arr = Powerstr.Trim('\n').Split(',');
                         // ApplyValue changes only when the APPL? readback matches both values.
-                        if (Convert.ToDouble(arr[0]) == Voltage && Convert.ToDouble(arr[1]) == Current)
+                        if (Convert.ToDouble(arr[0], CultureInfo.InvariantCulture) == Convert.ToDouble(VSet, CultureInfo.InvariantCulture)
+                            && Convert.ToDouble(arr[1], CultureInfo.InvariantCulture) == Convert.ToDouble(ISet, CultureInfo.InvariantCulture))
                         { _VISet = new KeyValuePair<double, double>(Voltage, Current); return true; }
                         else { return false; }
                     }
@@ -309,6 +318,7 @@ namespace IO.PowerSupply.GW_Instek
         }
         public virtual double ReadCurrent()
         {
+            PowerReadCheck = false;
             this.Write("MEAS:CURR?\r\n");
             DateTime st = DateTime.Now;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
