@@ -153,7 +153,7 @@ namespace IO.Meter
             Delay.Delaym(1000);
             PowerReadCheck = false;
             this.Write(":CONF?\r\n");
-            DateTime st = DateTime.Now; this.RxBuffer.Clear();
+            DateTime st = DateTime.Now; _ = this.BytesRecieved;
             while ((DateTime.Now - st).TotalMilliseconds < this.CommandWaitTime)
             {
                 if (PowerReadCheck)
@@ -195,7 +195,7 @@ namespace IO.Meter
             PowerReadCheck = false;
             this.Write(":READ?\r\n");
             DateTime st = DateTime.Now;
-            this.RxBuffer.Clear();
+            _ = this.BytesRecieved;
             while ((DateTime.Now - st).TotalMilliseconds < CommandWaitTime)
             {
                 if (PowerReadCheck)
