@@ -15,6 +15,7 @@ using IO;
 using System.IO.Ports;
 using IO.Evnevio.DWCS;
 using System.Reflection;
+using System.Globalization;
 namespace MelteTia.Models
 {
     public partial class TerminalCore : INotifyPropertyChanged
@@ -191,7 +192,7 @@ namespace MelteTia.Models
                 {
                     //AC:
                     text = text.Replace("~", "");
-                    reVal = Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture) / devider;
+                    reVal = Convert.ToDouble(text, CultureInfo.InvariantCulture) / devider;
                     // ResetFlag is consumed once. The magnitude at that moment becomes the AC zero
                     // offset, and later AC readings below it are clamped to 0.
                     if(ResetFlag.Object)
@@ -208,7 +209,7 @@ namespace MelteTia.Models
                 {
                     //DC:
                     text = text.Replace("+", "");
-                    reVal = Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture) / devider;
+                    reVal = Convert.ToDouble(text, CultureInfo.InvariantCulture) / devider;
                     // For DC the signed value is stored as the offset, so later readings are
                     // relative to it and can be negative.
                     if(ResetFlag.Object)
@@ -679,7 +680,7 @@ namespace MelteTia.Models
             string value = s.Replace("\r", "").Replace("\n", "").Replace("\0", "");
             try
             {
-                double data = Math.Round(Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture), 1);
+                double data = Math.Round(Convert.ToDouble(value, CultureInfo.InvariantCulture), 1);
                 if(data > 120 || data < -40)
                     return double.NaN;
                 return data;
@@ -702,7 +703,7 @@ namespace MelteTia.Models
             string value = s.Replace("\r", "").Replace("\n", "").Replace("\0", "");
             try
             {
-                double data = Math.Round(Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture), 3);
+                double data = Math.Round(Convert.ToDouble(value, CultureInfo.InvariantCulture), 3);
                 return data;
             }
             catch(Exception ex)
@@ -749,7 +750,7 @@ namespace MelteTia.Models
                         if(!array[i].Contains('.'))
                             return;
                         // X runs from -119 to 0, so the last sample in the frame is plotted at 0.
-                        pt = new Point(i - 119, Convert.ToDouble(array[i].Replace("\0", ""), System.Globalization.CultureInfo.InvariantCulture));
+                        pt = new Point(i - 119, Convert.ToDouble(array[i].Replace("\0", ""), CultureInfo.InvariantCulture));
                     }
                     catch(Exception ex)
                     {
