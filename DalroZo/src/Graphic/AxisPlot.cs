@@ -87,19 +87,19 @@ namespace DalroZo.Graphic
         /// </summary>
         public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(AxisPlot), new PropertyMetadata((double)2, (sender, e) =>
             {
-                var sender2 = sender as AxisPlot;
-                if (sender2 != null)
+                var axisPlot = sender as AxisPlot;
+                if (axisPlot != null)
                 {
                     // Setting StrokeThickness overwrites all four per-axis thicknesses, so a
                     // per-axis value survives only if it is set afterwards. Each of the four has
                     // OnAxisPropertyChanged, so one change here can rebuild the ticks up to four
                     // times. The callback does not run for the default, so its default of 2 must
                     // match theirs.
-                    sender2.StrokeThicknessX = (double)e.NewValue;
-                    sender2.StrokeThicknessY = (double)e.NewValue;
+                    axisPlot.StrokeThicknessX = (double)e.NewValue;
+                    axisPlot.StrokeThicknessY = (double)e.NewValue;
 
-                    sender2.UnitStrokeThicknessX = (double)e.NewValue;
-                    sender2.UnitStrokeThicknessY = (double)e.NewValue;
+                    axisPlot.UnitStrokeThicknessX = (double)e.NewValue;
+                    axisPlot.UnitStrokeThicknessY = (double)e.NewValue;
                 }
             }));
         /// <summary>
@@ -123,15 +123,15 @@ namespace DalroZo.Graphic
         /// </summary>
         public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(AxisPlot), new PropertyMetadata(Brushes.DarkGray, (sender, e) =>
             {
-                var sender2 = (AxisPlot)sender;
+                var axisPlot = (AxisPlot)sender;
                 // Stroke overwrites both axis brushes and both tick brushes, so a per-axis brush
                 // set earlier is lost. The four targets have no callback, so this never rebuilds
                 // the ticks. Their DarkGray defaults must match this one, since the callback does
                 // not run for the default.
-                sender2.StrokeX = (Brush)e.NewValue;
-                sender2.StrokeY = (Brush)e.NewValue;
-                sender2.UnitStrokeX = (Brush)e.NewValue;
-                sender2.UnitStrokeY = (Brush)e.NewValue;
+                axisPlot.StrokeX = (Brush)e.NewValue;
+                axisPlot.StrokeY = (Brush)e.NewValue;
+                axisPlot.UnitStrokeX = (Brush)e.NewValue;
+                axisPlot.UnitStrokeY = (Brush)e.NewValue;
             }));
         /// <summary>
         /// X方向細線的畫刷
@@ -154,13 +154,13 @@ namespace DalroZo.Graphic
         /// </summary>
         public static readonly DependencyProperty MajorUnitLineLengthProperty = DependencyProperty.Register("MajorUnitLineLength", typeof(double), typeof(AxisPlot), new PropertyMetadata((double)10, (sender, e) =>
             {
-                var sender2 = (AxisPlot)sender;
-                if (sender2 != null)
+                var axisPlot = (AxisPlot)sender;
+                if (axisPlot != null)
                 {
                     // Both targets have OnAxisPropertyChanged, so one change here can rebuild the
                     // ticks twice. Their default of 10 must stay equal to this one.
-                    sender2.YMajorUnitLineLength = (double)e.NewValue;
-                    sender2.XMajorUnitLineLength = (double)e.NewValue;
+                    axisPlot.YMajorUnitLineLength = (double)e.NewValue;
+                    axisPlot.XMajorUnitLineLength = (double)e.NewValue;
                 }
             }));
         /// <summary>
@@ -176,13 +176,13 @@ namespace DalroZo.Graphic
         /// </summary>
         public static readonly DependencyProperty MajorUnitModeProperty = DependencyProperty.Register("MajorUnitMode", typeof(MajorUnitMode_t), typeof(AxisPlot), new PropertyMetadata(MajorUnitMode_t.Inner, (sender, e) =>
             {
-                var sender2 = (AxisPlot)sender;
-                if (sender2 != null)
+                var axisPlot = (AxisPlot)sender;
+                if (axisPlot != null)
                 {
                     // Both targets rebuild the ticks, so a change here can rebuild twice. Their
                     // default of Inner must stay equal to this one.
-                    sender2.XMajorUnitMode = (MajorUnitMode_t)e.NewValue;
-                    sender2.YMajorUnitMode = (MajorUnitMode_t)e.NewValue;
+                    axisPlot.XMajorUnitMode = (MajorUnitMode_t)e.NewValue;
+                    axisPlot.YMajorUnitMode = (MajorUnitMode_t)e.NewValue;
                 }
             }));
         /// <summary>
@@ -196,11 +196,11 @@ namespace DalroZo.Graphic
         /// <summary>
         /// X方向效果器
         /// </summary>
-        public static readonly DependencyProperty EffectXProperty = DependencyProperty.Register("EffectX", typeof(Effect), typeof(AxisPlot), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty EffectXProperty = DependencyProperty.Register("EffectX", typeof(Effect), typeof(AxisPlot), new PropertyMetadata(null));
         /// <summary>
         /// Y方向效果器
         /// </summary>
-        public static readonly DependencyProperty EffectYProperty = DependencyProperty.Register("EffectY", typeof(Effect), typeof(AxisPlot), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty EffectYProperty = DependencyProperty.Register("EffectY", typeof(Effect), typeof(AxisPlot), new PropertyMetadata(null));
         /// <summary>
         /// X方向文字的垂直對齊方式
         /// </summary>
@@ -728,12 +728,12 @@ namespace DalroZo.Graphic
             // The Axis range and step get defaults for this control, together with the rebuild
             // callback. With -10 to 10 and a step of 2, each axis gets 11 ticks from -10 to 10,
             // including 0.
-            Axis.MaxXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)10D, OnAxisPropertyChanged));
-            Axis.MinXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)-10D, OnAxisPropertyChanged));
-            Axis.IndexXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)2D, OnAxisPropertyChanged));
-            Axis.MaxYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)10D, OnAxisPropertyChanged));
-            Axis.MinYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)-10D, OnAxisPropertyChanged));
-            Axis.IndexYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata((double)2D, OnAxisPropertyChanged));
+            Axis.MaxXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(10D, OnAxisPropertyChanged));
+            Axis.MinXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(-10D, OnAxisPropertyChanged));
+            Axis.IndexXProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(2D, OnAxisPropertyChanged));
+            Axis.MaxYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(10D, OnAxisPropertyChanged));
+            Axis.MinYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(-10D, OnAxisPropertyChanged));
+            Axis.IndexYProperty.OverrideMetadata(typeof(AxisPlot), new PropertyMetadata(2D, OnAxisPropertyChanged));
         }
         /// <summary>
         /// Rebuilds both axis lines and every tick from the range, step, dock and tick settings. It

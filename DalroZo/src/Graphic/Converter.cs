@@ -63,21 +63,21 @@ namespace DalroZo.Graphic
             if (values != null && values.Length > 0)
                 if (values[0] is double)
                 {
-                    double p = (double)values[0];
+                    double height = (double)values[0];
                     if (values.Length > 1)
                         if (values[1] is VerticalAlignment)
                         {
-                            VerticalAlignment r = (VerticalAlignment)values[1];
-                            switch (r)
+                            VerticalAlignment alignment = (VerticalAlignment)values[1];
+                            switch (alignment)
                             {
                                 case VerticalAlignment.Top:
                                     // Top puts the label fully above the point with a 5 pixel gap:
                                     // a height of 20 gives -25.
-                                    return -p - 5;
+                                    return -height - 5;
                                 case VerticalAlignment.Center:
                                     // Center moves the label up by half its height, so its middle
                                     // lines up with the point: 20 gives -10.
-                                    return -p / 2;
+                                    return -height / 2;
                                 default:
                                     // Bottom and Stretch place the label 5 pixels below the point.
                                     return 5.0;
@@ -108,20 +108,20 @@ namespace DalroZo.Graphic
             if (values != null && values.Length > 0)
                 if (values[0] is double)
                 {
-                    double p = (double)values[0];
+                    double width = (double)values[0];
                     if (values.Length > 1)
                         if (values[1] is HorizontalAlignment)
                         {
-                            HorizontalAlignment r = (HorizontalAlignment)values[1];
-                            switch (r)
+                            HorizontalAlignment alignment = (HorizontalAlignment)values[1];
+                            switch (alignment)
                             {
                                 case HorizontalAlignment.Left:
                                     // Left puts the label fully to the left of the point with a 5
                                     // pixel gap: a width of 40 gives -45.
-                                    return -p - 5;
+                                    return -width - 5;
                                 case HorizontalAlignment.Center:
                                     // Center moves the label left by half its width: 40 gives -20.
-                                    return -p / 2;
+                                    return -width / 2;
                                 default:
                                     // Right and Stretch place the label 5 pixels to the right of
                                     // the point.

@@ -9,10 +9,10 @@ namespace DalroZo.Graphic
             DependencyProperty.Register("Value", typeof(double), typeof(Label_d),
             new PropertyMetadata(0.0, (sender, e) =>
             {
-                var senders=sender as Label_d;
+                var label=sender as Label_d;
                 // Runs on every Value change, so Content always shows the current value in the
                 // current TextFormat; a null format gives the general numeric form.
-                senders.Content = ((double)e.NewValue).ToString(senders.TextFormat);
+                label.Content = ((double)e.NewValue).ToString(label.TextFormat);
             }));
 
         public double Value
@@ -25,10 +25,10 @@ namespace DalroZo.Graphic
             DependencyProperty.Register("TextFormat", typeof(string), typeof(Label_d),
             new PropertyMetadata(null, (sender, e) =>
             {
-                var senders = sender as Label_d;
+                var label = sender as Label_d;
                 // Reformats the held Value when the format changes, so both properties can be set
                 // in any order and the label still ends up right.
-                senders.Content = senders.Value.ToString((string)e.NewValue);
+                label.Content = label.Value.ToString((string)e.NewValue);
             }));
 
         public string TextFormat

@@ -67,7 +67,7 @@ namespace DalroZo.Graphic
         /// </summary>
         public static readonly DependencyProperty ActualPointsProperty = DependencyProperty.Register("ActualPoints", typeof(PointCollection), typeof(Series), new PropertyMetadata(new PointCollection()));
 
-        private Polyline p;
+        private Polyline polyline;
 
         public MAC_Address_t MACAddress { get; set; }
 
@@ -167,8 +167,8 @@ namespace DalroZo.Graphic
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            // When the template has no Polyline named "lines", p stays null.
-            p = Template.FindName("lines", this) as Polyline;
+            // When the template has no Polyline named "lines", polyline stays null.
+            polyline = Template.FindName("lines", this) as Polyline;
         }
         /// <summary>
         /// Points the default style key at this type, so the style declared for Series in the theme

@@ -70,12 +70,12 @@ namespace DalroZo.Graphic
             // can get the same color.
             var rd = new System.Random();
             var red = (byte)rd.Next();
-            var blue = (byte)rd.Next();
             var green = (byte)rd.Next();
+            var blue = (byte)rd.Next();
             // The fill uses the line's color at half alpha (128 of 255), so the fill is
             // see-through and the line is solid.
-            series.Fillground = new SolidColorBrush(Color.FromArgb(128, red, blue, green));
-            series.Lineground = new SolidColorBrush(Color.FromArgb(255, red, blue, green));
+            series.Fillground = new SolidColorBrush(Color.FromArgb(128, red, green, blue));
+            series.Lineground = new SolidColorBrush(Color.FromArgb(255, red, green, blue));
             series.FontVisibility = Visibility.Collapsed;
             return Add(series);
         }
