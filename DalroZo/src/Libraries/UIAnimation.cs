@@ -74,8 +74,6 @@ namespace DalroZo.Libraries
         /// </summary>
         public static void ColorAnimation(Brush BrushProperty, SolidColorBrush from, SolidColorBrush to, TimeSpan duration, bool AuroReverse, RepeatBehavior repeatBehavior)
         {
-            var BrushP = BrushProperty;
-
             ColorAnimation colorAnimation = new ColorAnimation();
             // Only the color of each brush is read, so from and to must not be null.
             colorAnimation.From = Color.FromArgb(from.Color.A, from.Color.R, from.Color.G, from.Color.B);
@@ -85,27 +83,24 @@ namespace DalroZo.Libraries
             // With RepeatBehavior.Forever and AutoReverse the color swings between the two values
             // until replaced.
             colorAnimation.RepeatBehavior = repeatBehavior;
-            BrushP.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
+            BrushProperty.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
         }
         public static void ColorAnimation(Brush BrushProperty, SolidColorBrush from, SolidColorBrush to, TimeSpan duration, bool AuroReverse)
         {
-            var BrushP = BrushProperty;
-
             ColorAnimation colorAnimation = new ColorAnimation();
             colorAnimation.From = Color.FromArgb(from.Color.A, from.Color.R, from.Color.G, from.Color.B);
             colorAnimation.To = Color.FromArgb(to.Color.A, to.Color.R, to.Color.G, to.Color.B);
             colorAnimation.Duration = duration;
             colorAnimation.AutoReverse = AuroReverse;
-            BrushP.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
+            BrushProperty.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
         }
         public static void ColorAnimation(Brush BrushProperty, SolidColorBrush from, SolidColorBrush to, TimeSpan duration )
         {
-            var BrushP = BrushProperty;
             ColorAnimation colorAnimation = new ColorAnimation();
             colorAnimation.From = Color.FromArgb(from.Color.A, from.Color.R, from.Color.G, from.Color.B);
             colorAnimation.To = Color.FromArgb(to.Color.A, to.Color.R, to.Color.G, to.Color.B);
             colorAnimation.Duration = duration;
-            BrushP.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
+            BrushProperty.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
         }
         /// <summary>
         /// Color arguments are structs, so default(Color) here means fully transparent black rather
@@ -113,12 +108,11 @@ namespace DalroZo.Libraries
         /// </summary>
         public static void ColorAnimation(Brush BrushProperty, Color from, Color to, TimeSpan duration)
         {
-            var BrushP = BrushProperty;
             ColorAnimation colorAnimation = new ColorAnimation();
             colorAnimation.From = Color.FromArgb(from.A, from.R, from.G, from.B);
             colorAnimation.To = Color.FromArgb(to.A, to.R, to.G, to.B);
             colorAnimation.Duration = duration;
-            BrushP.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
+            BrushProperty.BeginAnimation(SolidColorBrush.ColorProperty, colorAnimation);
         }
         /// <summary>
         /// Builds a brush animation from the element's current brush to a linear gradient from the
