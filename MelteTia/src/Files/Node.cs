@@ -13,7 +13,7 @@ namespace Files
 		/// Holds the boxed value already converted to the type named by V_t; ToString reads it
 		/// directly.
 		/// </summary>
-		private object _Type;
+		private object _Value;
 		/// <summary>
 		/// 定义结点关联变量的类型
 		/// </summary>
@@ -118,25 +118,25 @@ namespace Files
 					switch (V_t)
 					{
 						case Variable.Double:
-							return (double)_Type;
+							return (double)_Value;
 						case Variable.Float:
-							return (float)_Type;
+							return (float)_Value;
 						case Variable.Int:
 						// Binary is stored as int and Hex as long, matching the setter's
 						// conversions.
 						case Variable.Binary:
-							return (int)_Type;
+							return (int)_Value;
 						case Variable.String:
-							return (string)_Type;
+							return (string)_Value;
 						case Variable.Char:
-							return (char)_Type;
+							return (char)_Value;
 						case Variable.Byte:
-							return (byte)_Type;
+							return (byte)_Value;
 						case Variable.Boolean:
-							return (bool)_Type;
+							return (bool)_Value;
 						case Variable.Long:
 						case Variable.Hex:
-							return (long)_Type;
+							return (long)_Value;
 						default:
 							return null;
 					}
@@ -155,37 +155,37 @@ namespace Files
 					switch (V_t)
 					{
 						case Variable.Double:
-							_Type = (double)value;
+							_Value = (double)value;
 							break;
 						case Variable.Float:
-							_Type = (float)value;
+							_Value = (float)value;
 							break;
 						case Variable.Int:
 						case Variable.Binary:
-							_Type = (int)value;
+							_Value = (int)value;
 							break;
 						case Variable.String:
-							_Type = (string)value;
+							_Value = (string)value;
 							break;
 						case Variable.Char:
-							_Type = (char)value;
+							_Value = (char)value;
 							break;
 						case Variable.Byte:
-							_Type = (byte)value;
+							_Value = (byte)value;
 							break;
 						case Variable.Boolean:
-							_Type = (bool)value;
+							_Value = (bool)value;
 							break;
 						case Variable.Long:
 						case Variable.Hex:
-							_Type = (long)value;
+							_Value = (long)value;
 							break;
 						// NaN discards whatever is assigned and stores null.
 						case Variable.NaN:
-							_Type = null;
+							_Value = null;
 							break;
 						default:
-							// Here, and on a failed conversion below, _Type keeps its previous
+							// Here, and on a failed conversion below, _Value keeps its previous
 							// value; only a message box reports it.
 							MessageBox.Show(ErrorDiscription.E_N2 + "(" + V_t + ")");
 							break;
@@ -256,15 +256,15 @@ namespace Files
 			switch (this.Variable)
 			{
 				case Variable.Boolean:
-					return _Type.ToString();
+					return _Value.ToString();
 				case Variable.Double:
 					// Concatenation formats with the current culture, so the decimal separator
 					// follows the machine setting.
-					return _Type + "d";
+					return _Value + "d";
 				case Variable.Float:
-					return _Type + "f";
+					return _Value + "f";
 				case Variable.String:
-					string s = (string)_Type ?? "";
+					string s = (string)_Value ?? "";
 					// Backslashes are escaped first so that the backslashes added by the later
 					// escapes are not doubled: the text a"b\ prints as "a\"b\\".
 					if (s.Contains('\\'))
@@ -289,21 +289,21 @@ namespace Files
 					}
 					return "\"" + s + "\"";
 				case Variable.Int:
-					return _Type.ToString();
+					return _Value.ToString();
 				case Variable.Long:
-					return _Type.ToString();
+					return _Value.ToString();
 				case Variable.Hex:
 					// Values below 16 get a leading zero: 10 prints 0x0a, 255 prints 0xff.
-					if ((long)_Type < 16)
+					if ((long)_Value < 16)
 					{
-						return "0x0" + Convert.ToString((long)_Type, 16);
+						return "0x0" + Convert.ToString((long)_Value, 16);
 					}
 					else
 					{
-						return "0x" + Convert.ToString((long)_Type, 16);
+						return "0x" + Convert.ToString((long)_Value, 16);
 					}
 				case Variable.Binary:
-					string b = Convert.ToString((int)_Type, 2);
+					string b = Convert.ToString((int)_Value, 2);
 					// Pads to at least 8 digits and never truncates: 5 prints 0b00000101, 300
 					// prints 0b100101100.
 					for (; b.Length < 8; b = "0" + b) ;
@@ -311,9 +311,9 @@ namespace Files
 				default:
 					// Char, Byte and other types print with their Variable name as a prefix, such
 					// as (Byte)7; a null value prints as an empty string.
-					if (_Type != null)
+					if (_Value != null)
 					{
-						return "("+Variable.ToString()+")"+_Type.ToString();
+						return "("+Variable.ToString()+")"+_Value.ToString();
 					}
 					else
 					{

@@ -122,12 +122,12 @@ namespace Files
 
         public string[] GetAllListName()
         {
-            LinkedList<string> i = new LinkedList<string>();
+            LinkedList<string> names = new LinkedList<string>();
             foreach (var Sector in Data)
             {
-                i.AddLast(Sector.Name);
+                names.AddLast(Sector.Name);
             }
-            return i.ToArray();
+            return names.ToArray();
         }
 
         public bool RemoveList(string Name)
@@ -368,12 +368,12 @@ namespace Files
                                 // not preceded by a backslash become control characters. Then \\
                                 // becomes \ and \" becomes ". So the text \\n ends as the two
                                 // characters \ and n, not a newline.
-                                string str2 = Regex.Replace(str, @"(?<!\\)\\n", "\n");
-                                str2 = Regex.Replace(str2, @"(?<!\\)\\r", "\r");
-                                str2 = Regex.Replace(str2, @"(?<!\\)\\t", "\t");
-                                str2 = Regex.Replace(str2, @"\\\\", "\\");
-                                str2 = Regex.Replace(str2, "\\\\\"", "\"");                                
-                                DataArray.AddLast(new Node(str2));
+                                string unescaped = Regex.Replace(str, @"(?<!\\)\\n", "\n");
+                                unescaped = Regex.Replace(unescaped, @"(?<!\\)\\r", "\r");
+                                unescaped = Regex.Replace(unescaped, @"(?<!\\)\\t", "\t");
+                                unescaped = Regex.Replace(unescaped, @"\\\\", "\\");
+                                unescaped = Regex.Replace(unescaped, "\\\\\"", "\"");                                
+                                DataArray.AddLast(new Node(unescaped));
                             }
                             catch (Exception)
                             {}
@@ -598,7 +598,7 @@ namespace Files
                             // Hex is parsed as uint and then widened, so "0x1A" gives 26 tagged
                             // Hex. More than eight hex digits fails the parse, and the token stays
                             // text.
-                            return new Node((long)uint.Parse(Temp[1], System.Globalization.NumberStyles.HexNumber), Variable.Hex);
+                            return new Node(uint.Parse(Temp[1], System.Globalization.NumberStyles.HexNumber), Variable.Hex);
                         }
                         catch (Exception)
                         { }

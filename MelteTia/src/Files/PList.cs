@@ -95,12 +95,12 @@ namespace Files
 
         public string[] GetAllNodesName()
         {
-            LinkedList<string> i = new LinkedList<string>();
+            LinkedList<string> names = new LinkedList<string>();
             foreach (var nodes in Data)
             {
-                i.AddLast(nodes.Name);
+                names.AddLast(nodes.Name);
             }
-            return i.ToArray();
+            return names.ToArray();
         }
 
         /// <summary>

@@ -239,10 +239,9 @@ namespace IO
 			using (ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Caption like '%(COM%'"))
 			{
 				string[] PortNames = SerialPort.GetPortNames();
-				foreach (string s in (from p in mos.Get().Cast<ManagementBaseObject>().ToList()
+				foreach (string caption in (from p in mos.Get().Cast<ManagementBaseObject>().ToList()
 									  select p["Caption"].ToString()).ToList())
 				{
-					string caption = s.ToString();
 					string[] ss = caption.Split('(');
 					// Key is the full caption, value the text after its last '(' with the closing
 					// bracket trimmed: "USB Serial Device (COM3)" gives COM3.

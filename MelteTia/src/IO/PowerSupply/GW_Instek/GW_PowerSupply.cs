@@ -222,13 +222,13 @@ namespace IO.PowerSupply.GW_Instek
                 if (PowerReadCheck)
                 {
                     PowerReadCheck = false;
-                    bool self = false;
-                    if (Powerstr.Split('\n')[0] == "1") { self = true; }
-                    else if (Powerstr.Split('\n')[0] == "0") { self = false; }
+                    bool reportedOn = false;
+                    if (Powerstr.Split('\n')[0] == "1") { reportedOn = true; }
+                    else if (Powerstr.Split('\n')[0] == "0") { reportedOn = false; }
                     else { return false; }
                     // Succeeds only when the reported state equals the request; isPowerOn changes
                     // only then.
-                    if (self == status) { _isPowerOn = status; return true; }
+                    if (reportedOn == status) { _isPowerOn = status; return true; }
                     else { return false; }
                 }
             }
