@@ -64,13 +64,10 @@ namespace MelteTia.Models
         public UInt32 CRC 
         { 
             get {
-                Byte Addr = this.Addr;
-                Byte FunCode = this.FunctionCode;
-                Byte DataLength = this.DataLength;
                 Byte[] Data = this._data.ToArray();
 
                 UInt32 crc = CRC_Cal(0xFFFF, Addr);
-                crc = CRC_Cal(crc, FunCode);
+                crc = CRC_Cal(crc, FunctionCode);
                 crc = CRC_Cal(crc, DataLength);
                 for (int i = 0; i < Data.Length; i++)
                 {

@@ -253,7 +253,7 @@ namespace IO.Evnevio.DWCS
                     }
                     else
                     {
-                        return ((uint)bs[0] << 8) + (uint)bs[1];
+                        return ((uint)bs[0] << 8) + bs[1];
                     }
                 }
             }
@@ -741,8 +741,8 @@ namespace IO.Evnevio.DWCS
             if (index > 5 || index < 0)
                 return false;
             DateTime dt;
-            string @sbyte = "AT+BR," + index.ToString() + "\r\n";
-            Write(@sbyte);
+            string command = "AT+BR," + index.ToString() + "\r\n";
+            Write(command);
             dt = DateTime.Now;
             while ((DateTime.Now - dt).TotalMilliseconds < CommandWaitTime)
             {
@@ -835,8 +835,8 @@ namespace IO.Evnevio.DWCS
             // The value is narrowed to a 32-bit float and sent as 8 hex digits in host byte order,
             // e.g. 1.0 becomes "0000803F" on a little-endian host.
             byte[] bs = BitConverter.GetBytes((float)data);
-            string @sbyte = "DWCS+EW," + bank.ToString() + channel.ToString() + addr.ToString() + "," + BitConverter.ToString(bs).Replace("-", string.Empty) + "\r\n";
-            Write(@sbyte);
+            string command = "DWCS+EW," + bank.ToString() + channel.ToString() + addr.ToString() + "," + BitConverter.ToString(bs).Replace("-", string.Empty) + "\r\n";
+            Write(command);
             dt = DateTime.Now;
             while ((DateTime.Now - dt).TotalMilliseconds < CommandWaitTime)
             {
@@ -868,8 +868,8 @@ namespace IO.Evnevio.DWCS
         public bool EEC(byte bank)
         {
             DateTime dt;
-            string @sbyte = "DWCS+EC," + bank.ToString() + "\r\n";
-            Write(@sbyte);
+            string command = "DWCS+EC," + bank.ToString() + "\r\n";
+            Write(command);
             dt = DateTime.Now;
             while ((DateTime.Now - dt).TotalMilliseconds < CommandWaitTime)
             {
@@ -925,8 +925,8 @@ namespace IO.Evnevio.DWCS
             DateTime dt;
             // Same float and hex encoding as EEW.
             byte[] bs = BitConverter.GetBytes((float)data);
-            string @sbyte = "DWCS+DW," + bank.ToString() + "," + BitConverter.ToString(bs).Replace("-", string.Empty) + "\r\n";
-            Write(@sbyte);
+            string command = "DWCS+DW," + bank.ToString() + "," + BitConverter.ToString(bs).Replace("-", string.Empty) + "\r\n";
+            Write(command);
             dt = DateTime.Now;
             while ((DateTime.Now - dt).TotalMilliseconds < CommandWaitTime)
             {
@@ -1286,7 +1286,7 @@ namespace IO.Evnevio.DWCS
             else if (databuff.Length == 1)
             {
                 // A single byte is read unsigned, 0..255, e.g. {0xC8} with ratio 0.1 gives 20.0.
-                return ((short)databuff[0]) * ratio;
+                return databuff[0] * ratio;
             }
             else if (databuff.Length == 2)
             {
@@ -1330,8 +1330,7 @@ namespace IO.Evnevio.DWCS
                 a_temp_crc = CRC(a_temp_crc, item);
                 ll.AddLast(item);
             }
-            byte[] tmp = new byte[2];
-            tmp = BitConverter.GetBytes(a_temp_crc);
+            byte[] tmp = BitConverter.GetBytes(a_temp_crc);
             ll.AddLast(tmp[0]);
             ll.AddLast(tmp[1]);
             Write(ll.ToArray());
