@@ -421,10 +421,10 @@ namespace MelteTia.Models
                                 return;
                             }
                         }
-                        HashSet<byte> UnionList = new HashSet<byte>(this.I2CUnits.Select(obj => obj.Addr));
+                        HashSet<byte> addresses = new HashSet<byte>(this.I2CUnits.Select(existing => existing.Addr));
                         foreach (var item in AddrCombo)
                         {
-                            if (UnionList.Contains(item) == false)
+                            if (addresses.Contains(item) == false)
                             {
                                 this.cmdFlags.AddMisson(0x53, CommandMode_t.ChangeAddress, item);
                                 break;
@@ -435,8 +435,8 @@ namespace MelteTia.Models
                         NewUnit.Prototype = Prototype_t.DWCS_Sonix;
                     }
                 }
-                ModbusUnit B = this.FindUnit(data.addr);
-                if (B == null)
+                ModbusUnit unit = this.FindUnit(data.addr);
+                if (unit == null)
                 {
                     return;
                 }
@@ -461,35 +461,35 @@ namespace MelteTia.Models
                         TempVal[2] *= 0.001;
                         // Value1 holds DC, Value2 AC and Value3 temperature. The record row
                         // follows that order.
-                        B.Value3.Object = new SignedCurrent(SignedCurrent.Sign_t.TEMP, TempVal[0]);
-                        B.Value2.Object = new SignedCurrent(SignedCurrent.Sign_t.ACA, TempVal[2]);
-                        B.Value1.Object = new SignedCurrent(SignedCurrent.Sign_t.DCA, TempVal[1]);
-                        this.I2CRecordFunction(B);
+                        unit.Value3.Object = new SignedCurrent(SignedCurrent.Sign_t.TEMP, TempVal[0]);
+                        unit.Value2.Object = new SignedCurrent(SignedCurrent.Sign_t.ACA, TempVal[2]);
+                        unit.Value1.Object = new SignedCurrent(SignedCurrent.Sign_t.DCA, TempVal[1]);
+                        this.I2CRecordFunction(unit);
                         break;
                     case CommandMode_t.ReadState:
-                        B.Prototype = Prototype_t.DWCS_Sonix;
+                        unit.Prototype = Prototype_t.DWCS_Sonix;
                         // State byte 1 or 3 moves the unit to measuring, and 0 moves it to
                         // WriteState. A 2 leaves it unchanged, and any other value marks a
                         // timeout.
                         if (DataArray[0] == 1 || DataArray[0] == 3)
                         {
-                            B.CommandMode = CommandMode_t.Current;
-                            B.IsConnected.Object = SenserUnit.Status_t.Connected;
+                            unit.CommandMode = CommandMode_t.Current;
+                            unit.IsConnected.Object = SenserUnit.Status_t.Connected;
                         }
                         else if (DataArray[0] == 0)
                         {
-                            B.CommandMode = CommandMode_t.WriteState;
-                            B.IsConnected.Object = SenserUnit.Status_t.Connected;
+                            unit.CommandMode = CommandMode_t.WriteState;
+                            unit.IsConnected.Object = SenserUnit.Status_t.Connected;
                         }
                         else if (DataArray[0] != 2)
                         {
-                            B.TimeOutFlag = true;
+                            unit.TimeOutFlag = true;
                         }
                         break;
                     case CommandMode_t.ChangeAddress:
                         if (DataArray.Length != 0)
                         {
-                            B.Addr = DataArray[0];
+                            unit.Addr = DataArray[0];
                         }
                         if (this.I2CSlaveAddressChanged != null)
                         {
@@ -511,27 +511,27 @@ namespace MelteTia.Models
                 WriteError("I2C CMD => " + E.ToString());
             }
         }
-        private void I2CRecordFunction(ModbusUnit B)
+        private void I2CRecordFunction(ModbusUnit unit)
         {
             // A row is written only when all three values are finite. A NaN or infinite reading
             // leaves RecordFlag set, so the next finite reading is logged instead.
-            if (Double.IsNaN(B.Value1.Object.Current) || Double.IsInfinity(B.Value1.Object.Current))
+            if (Double.IsNaN(unit.Value1.Object.Current) || Double.IsInfinity(unit.Value1.Object.Current))
                 return;
-            if (Double.IsNaN(B.Value2.Object.Current) || Double.IsInfinity(B.Value2.Object.Current))
+            if (Double.IsNaN(unit.Value2.Object.Current) || Double.IsInfinity(unit.Value2.Object.Current))
                 return;
-            if (Double.IsNaN(B.Value3.Object.Current) || Double.IsInfinity(B.Value3.Object.Current))
+            if (Double.IsNaN(unit.Value3.Object.Current) || Double.IsInfinity(unit.Value3.Object.Current))
                 return;
-            if (B.RecordFlag == true)
+            if (unit.RecordFlag == true)
             {
                 // The flag is cleared before writing, so each set flag yields at most one row,
                 // even if the write throws.
-                B.RecordFlag = false;
+                unit.RecordFlag = false;
                 try
                 {
                     Record_Write(DateTime.Now.ToString("yyy/MM/dd HH:mm:ss.ff") + ",");
                     // Row layout: timestamp, address, DC and AC to three decimals, then
                     // temperature to one decimal.
-                    Record_WriteLine(B.AddrText + "," + B.Value1.Object.ToString("F3") + "," + B.Value2.Object.ToString("F3") + "," + B.Value3.Object.ToString("F1"));
+                    Record_WriteLine(unit.AddrText + "," + unit.Value1.Object.ToString("F3") + "," + unit.Value2.Object.ToString("F3") + "," + unit.Value3.Object.ToString("F1"));
 
                 }
                 catch (Exception E)
@@ -631,22 +631,22 @@ namespace MelteTia.Models
                 dataCount,
                 data,
                 CrcCal);
-            LinkedList<Byte> buffer2 = new LinkedList<Byte>();
-            buffer2.AddLast(0x01);
-            buffer2.AddLast(0x06);
-            buffer2.AddLast(addr);
-            buffer2.AddLast(startIndex);
-            buffer2.AddLast(dataCount);
+            LinkedList<Byte> frame = new LinkedList<Byte>();
+            frame.AddLast(0x01);
+            frame.AddLast(0x06);
+            frame.AddLast(addr);
+            frame.AddLast(startIndex);
+            frame.AddLast(dataCount);
             for (int I = 0; I < dataCount; I++)
             {
-                buffer2.AddLast(data[I]);
+                frame.AddLast(data[I]);
             }
-            byte[] CrcCalByte2 = BitConverter.GetBytes(CrcCal);
+            byte[] crcBytes = BitConverter.GetBytes(CrcCal);
 
-            buffer2.AddLast(CrcCalByte2[0]);
-            buffer2.AddLast(CrcCalByte2[1]);
+            frame.AddLast(crcBytes[0]);
+            frame.AddLast(crcBytes[1]);
             this._start = DateTime.Now;
-            this.port.Write(buffer2.ToArray());
+            this.port.Write(frame.ToArray());
         }
         private void I2C_read(byte addr, byte startIndex, byte dataCount)
         {

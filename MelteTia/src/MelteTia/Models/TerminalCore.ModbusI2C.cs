@@ -83,7 +83,7 @@ namespace MelteTia.Models
                                 Currentaddress = 0x2;
                                 if (autoPlugInBaudRateMode == 0)
                                 {
-                                    if ((int)cbaud < 5)
+                                    if (cbaud < BaudRate_t.BR125000)
                                         cbaud++;
                                     else
                                     {
@@ -116,7 +116,7 @@ namespace MelteTia.Models
                                 default:
                                 case 0:
                                     cbaud++;
-                                    if ((int)cbaud > 5) cbaud = BaudRate_t.BR9600;
+                                    if (cbaud > BaudRate_t.BR125000) cbaud = BaudRate_t.BR9600;
                                     break;
 
                                 case 1:
@@ -333,26 +333,26 @@ namespace MelteTia.Models
         /// <summary>
         /// =>Record
         /// </summary>
-        private void ModbusRecordFunction(ModbusUnit B)
+        private void ModbusRecordFunction(ModbusUnit unit)
         {
             // Nothing is logged while the current is NaN or infinite, or while temperature is
             // enabled and the temperature is. RecordFlag is cleared once a line is written, so
             // each flagged reading is logged once.
-            if (double.IsNaN(B.Value1.Object.Current) || double.IsInfinity(B.Value1.Object.Current))
+            if (double.IsNaN(unit.Value1.Object.Current) || double.IsInfinity(unit.Value1.Object.Current))
                 return;
             if (EnTemp)
             {
-                if (double.IsNaN(B.Value3.Object.Current) || double.IsInfinity(B.Value3.Object.Current))
+                if (double.IsNaN(unit.Value3.Object.Current) || double.IsInfinity(unit.Value3.Object.Current))
                     return;
-                if (B.RecordFlag)
+                if (unit.RecordFlag)
                 {
-                    B.RecordFlag = false;
+                    unit.RecordFlag = false;
                     try
                     {
                         // Each line holds time, address, baud, current (3 decimals) and
                         // temperature (1 decimal, or NaN).
                         Record_Write(DateTime.Now.ToString("yyy/MM/dd HH:mm:ss.ff") + ",");
-                        Record_WriteLine(B.AddrText + "," + B.BaudRate.ToString() + "," + B.Value1.Object.ToString("F3") + "," + B.Value3.Object.ToString("F1"));
+                        Record_WriteLine(unit.AddrText + "," + unit.BaudRate.ToString() + "," + unit.Value1.Object.ToString("F3") + "," + unit.Value3.Object.ToString("F1"));
                     }
                     catch (Exception ex)
                     {
@@ -362,13 +362,13 @@ namespace MelteTia.Models
             }
             else
             {
-                if (B.RecordFlag)
+                if (unit.RecordFlag)
                 {
-                    B.RecordFlag = false;
+                    unit.RecordFlag = false;
                     try
                     {
                         Record_Write(DateTime.Now.ToString("yyy/MM/dd HH:mm:ss.ff") + ",");
-                        Record_WriteLine(B.AddrText + "," + B.BaudRate.ToString() + "," + B.Value1.Object.ToString("F3") + "," + "NaN");
+                        Record_WriteLine(unit.AddrText + "," + unit.BaudRate.ToString() + "," + unit.Value1.Object.ToString("F3") + "," + "NaN");
                     }
                     catch (Exception ex)
                     {
@@ -557,7 +557,7 @@ namespace MelteTia.Models
                         // Picks the lowest address from 2 to 254 that no known unit uses and
                         // queues a change of address 1 to it. If every address is taken, nothing
                         // is queued, but the unit is still added.
-                        var addresses = new HashSet<byte>(modbusUnits.Select(obj => obj.Addr));
+                        var addresses = new HashSet<byte>(modbusUnits.Select(existing => existing.Addr));
                         for (byte counter = 2; counter < byte.MaxValue; counter++)
                         {
                             if (!addresses.Contains(counter))
@@ -694,30 +694,28 @@ namespace MelteTia.Models
         /// </summary>
         public double ByteArrayToDouble(byte[] data, double ratio)
         {
-            var buffer = data;
-
-            switch (buffer.Length)
+            switch (data.Length)
             {
                 case 0:
                     return double.NaN;
 
                 case 1:
-                    return buffer[0] * ratio;
+                    return data[0] * ratio;
 
                 case 2:
                     // Modbus sends the high byte first, and BitConverter reads in machine order,
                     // so the array is reversed in place before it is read. For example, {0x01,
                     // 0x2C} becomes {0x2C, 0x01}, which reads as 300.
-                    Array.Reverse(buffer);
-                    return BitConverter.ToInt16(buffer, 0) * ratio;
+                    Array.Reverse(data);
+                    return BitConverter.ToInt16(data, 0) * ratio;
 
                 case 4:
-                    Array.Reverse(buffer);
-                    return BitConverter.ToInt32(buffer, 0) * ratio;
+                    Array.Reverse(data);
+                    return BitConverter.ToInt32(data, 0) * ratio;
 
                 case 8:
-                    Array.Reverse(buffer);
-                    return BitConverter.ToDouble(buffer, 0) * ratio;
+                    Array.Reverse(data);
+                    return BitConverter.ToDouble(data, 0) * ratio;
 
                 default:
                     return double.NaN;
@@ -1102,8 +1100,8 @@ namespace MelteTia.Models
                 // leaves the tick to wait for its timeout.
                 if (output is I2C_Master_T)
                 {
-                    I2C_Master_T T = (I2C_Master_T)output;
-                    I2C_CMD(T);
+                    I2C_Master_T frame = (I2C_Master_T)output;
+                    I2C_CMD(frame);
                     RxIf = true;
                 }
             }

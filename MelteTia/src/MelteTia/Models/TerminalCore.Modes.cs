@@ -181,18 +181,18 @@ namespace MelteTia.Models
             // "+01234\r\n" gives 1234 / 1000 = 1.234 A.
             if(s.Length != 8)
                 return new SignedCurrent();
-            string text = s.Split('\r')[0];
-            if(text == null)
+            string valueText = s.Split('\r')[0];
+            if(valueText == null)
                 return new SignedCurrent();
-            if(!text.Contains('.'))
+            if(!valueText.Contains('.'))
                 devider = 1000;
             try
             {
-                if(text.First() == '~')
+                if(valueText.First() == '~')
                 {
                     //AC:
-                    text = text.Replace("~", "");
-                    reVal = Convert.ToDouble(text, CultureInfo.InvariantCulture) / devider;
+                    valueText = valueText.Replace("~", "");
+                    reVal = Convert.ToDouble(valueText, CultureInfo.InvariantCulture) / devider;
                     // ResetFlag is consumed once. The magnitude at that moment becomes the AC zero
                     // offset, and later AC readings below it are clamped to 0.
                     if(ResetFlag.Object)
@@ -208,8 +208,8 @@ namespace MelteTia.Models
                 else
                 {
                     //DC:
-                    text = text.Replace("+", "");
-                    reVal = Convert.ToDouble(text, CultureInfo.InvariantCulture) / devider;
+                    valueText = valueText.Replace("+", "");
+                    reVal = Convert.ToDouble(valueText, CultureInfo.InvariantCulture) / devider;
                     // For DC the signed value is stored as the offset, so later readings are
                     // relative to it and can be negative.
                     if(ResetFlag.Object)
@@ -380,7 +380,7 @@ namespace MelteTia.Models
                             // Steps BaudRateMode through the enum values up to 5. Past 5 it
                             // returns to BR9600 and state 0, which moves on to the next port.
                             int nextBaudRate = (int)BaudRateMode + 1;
-                            if(nextBaudRate > 5)
+                            if(nextBaudRate > (int)BaudRate_t.BR125000)
                             {
                                 BaudRateMode = BaudRate_t.BR9600;
                                 _AutoDetectFlag.Object = 0;
@@ -435,7 +435,6 @@ namespace MelteTia.Models
                     object result = I2C_dataRecieveFunc();
                     if(result is I2C_Master_T)
                     {
-                        I2C_Master_T data = (I2C_Master_T)result;
                         OnAutoDetected();
                     }
                     break;
@@ -526,7 +525,7 @@ namespace MelteTia.Models
                                         else
                                         {
                                             BaudRateMode++;
-                                            if((int)BaudRateMode > 5)
+                                            if(BaudRateMode > BaudRate_t.BR125000)
                                                 BaudRateMode = BaudRate_t.Default;
                                             TestCmd();
                                         }
@@ -732,10 +731,10 @@ namespace MelteTia.Models
             BuffDataClass result = new BuffDataClass();
             if(s == null)
                 return;
-            var array = s.Split('\r')[0].Split(',');
+            var samples = s.Split('\r')[0].Split(',');
             // The frame is dropped silently unless its first line holds exactly 120
             // comma-separated values.
-            if(array.Count() != 120)
+            if(samples.Count() != 120)
                 return;
             try
             {
@@ -747,14 +746,14 @@ namespace MelteTia.Models
                     {
                         // A value without a decimal point discards the whole frame.
                         // BuffDataChanged is then not raised and BuffFinished stays false.
-                        if(!array[i].Contains('.'))
+                        if(!samples[i].Contains('.'))
                             return;
                         // X runs from -119 to 0, so the last sample in the frame is plotted at 0.
-                        pt = new Point(i - 119, Convert.ToDouble(array[i].Replace("\0", ""), CultureInfo.InvariantCulture));
+                        pt = new Point(i - 119, Convert.ToDouble(samples[i].Replace("\0", ""), CultureInfo.InvariantCulture));
                     }
                     catch(Exception ex)
                     {
-                        WriteError("Convert Buffer (to Double )=>" + ex.ToString() + ",i:" + i.ToString() + this.ToString() + ",text:" + array[i]);
+                        WriteError("Convert Buffer (to Double )=>" + ex.ToString() + ",i:" + i.ToString() + this.ToString() + ",text:" + samples[i]);
                         return;
                     }
                     result.Buffer[i] = pt;

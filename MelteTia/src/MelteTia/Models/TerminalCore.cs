@@ -743,7 +743,7 @@ namespace MelteTia.Models
             get
             {
                 // Recording state is the timer state itself. There is no separate flag.
-                return RecordTimer.IsEnabled;   ;
+                return RecordTimer.IsEnabled;
             }
             set
             {
