@@ -181,8 +181,7 @@ namespace MelteTia.ViewModels
             SingleAddressControlPanel.Color.Click += delegate (object sender, RoutedEventArgs e)
             {
                 System.Windows.Forms.ColorDialog colorDialog = new System.Windows.Forms.ColorDialog();
-                var dialogResault = colorDialog.ShowDialog();
-                if (dialogResault == System.Windows.Forms.DialogResult.OK)
+                if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     var cc = colorDialog.Color;
                     if (SelectedUnit != null)
@@ -285,27 +284,27 @@ namespace MelteTia.ViewModels
                     addresslist.Clear();
                     for (byte i = 2; i <= Core.MaxAddress; i++)
                     {
-                        string sds = String.Empty;
+                        string addressText = String.Empty;
                         if (i > 0x0F)
                         {
-                            sds = i.ToString("X") + "H";
+                            addressText = i.ToString("X") + "H";
                         }
                         else
                         {
-                            sds = "0" + i.ToString("X") + "H";
+                            addressText = "0" + i.ToString("X") + "H";
                         }                        
-                        bool EnableChange = false;
+                        bool inUse = false;
                         foreach (var item in UnitPanel)
                         {
                             if (item.SlaveAddress == i)
                             {
-                                EnableChange = true;
+                                inUse = true;
                                 break;
                             }
                         }
-                        if (!EnableChange)
+                        if (!inUse)
                         {
-                            addresslist.Add(new KeyValuePair<string, byte>(sds, i));
+                            addresslist.Add(new KeyValuePair<string, byte>(addressText, i));
                         }
                     }
                     maxaddress = Core.MaxAddress;
@@ -385,7 +384,7 @@ namespace MelteTia.ViewModels
                 {
                     foreach (var item in UnitPanel)
                     {
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                     }
                 }
                 else
@@ -394,7 +393,7 @@ namespace MelteTia.ViewModels
                     {
                         if (item.IsSelected)
                         {
-                            Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                            Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                         }
                     }
                 }
@@ -407,8 +406,8 @@ namespace MelteTia.ViewModels
                     {
                         // The mode command is queued before the reset for each sensor, so the
                         // reset follows the mode change.
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.NaN);
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.NaN);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                     }
                 }
                 else
@@ -418,7 +417,7 @@ namespace MelteTia.ViewModels
                         if (item.IsSelected)
                         {
                             Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.NaN);
-                            Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                            Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                         }
                     }
                 }
@@ -429,8 +428,8 @@ namespace MelteTia.ViewModels
                 {
                     foreach (var item in UnitPanel)
                     {
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.AC);
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.AC);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                     }
                 }
                 else
@@ -440,7 +439,7 @@ namespace MelteTia.ViewModels
                         if (item.IsSelected)
                         {
                             Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.AC);
-                            Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
+                            Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.Reset, null);
                         }
                     }
                 }
@@ -516,7 +515,7 @@ namespace MelteTia.ViewModels
                 {
                     foreach (var item in UnitPanel)
                     {
-                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, baudrate);
+                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, baudrate);
                     }
                 }
                 else
@@ -525,7 +524,7 @@ namespace MelteTia.ViewModels
                     {
                         if (item.IsSelected)
                         {
-                            Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, baudrate);
+                            Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, baudrate);
                         }
                     }
                 }
@@ -543,7 +542,7 @@ namespace MelteTia.ViewModels
                 CustomComboBox cb = sender as CustomComboBox;
                 if (cb.SelectedValue == null)
                     return;
-                Core.cmdFlags.AddMisson(this.SelectedUnit.SlaveAddress, (TerminalCore.BaudRate_t)this.SelectedUnit.BaudRateMode, TerminalCore.CommandMode_t.ChangeAddress, (byte)cb.SelectedValue);
+                Core.cmdFlags.AddMisson(this.SelectedUnit.SlaveAddress, this.SelectedUnit.BaudRateMode, TerminalCore.CommandMode_t.ChangeAddress, (byte)cb.SelectedValue);
             };
             // After an address change, the old address (mc.Addr) returns to the free list at its
             // ascending position, and the new address (mc.Data[2]) is taken out. With 02H, 03H,
@@ -555,38 +554,38 @@ namespace MelteTia.ViewModels
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
 
-                    string sds = String.Empty;
+                    string addressText = String.Empty;
                     if (mc.Addr > 0x0F)
                     {
-                        sds = mc.Addr.ToString("X") + "H";
+                        addressText = mc.Addr.ToString("X") + "H";
                     }
                     else
                     {
-                        sds = "0" + mc.Addr.ToString("X") + "H";
+                        addressText = "0" + mc.Addr.ToString("X") + "H";
                     }
 
-                    bool EnableChange = false;
+                    bool inserted = false;
                     for (int i = 0; i < addresslist.Count(); i++)
                     {
                         if (addresslist[i].Value > mc.Addr)
                         {
                             if (i > 0)
                             {
-                                addresslist.AddAfter(addresslist[i - 1], new KeyValuePair<string, byte>(sds, mc.Addr));
+                                addresslist.AddAfter(addresslist[i - 1], new KeyValuePair<string, byte>(addressText, mc.Addr));
                             }
                             else
                             {
-                                addresslist.AddFirst(new KeyValuePair<string, byte>(sds, mc.Addr));
+                                addresslist.AddFirst(new KeyValuePair<string, byte>(addressText, mc.Addr));
                             }
-                            EnableChange = true;
+                            inserted = true;
                             break;
                         }
                     }
                     // No free entry is larger than the released address, so it goes to the end and
                     // the list stays sorted.
-                    if (!EnableChange)
+                    if (!inserted)
                     {
-                        addresslist.Add(new KeyValuePair<string, byte>(sds, mc.Addr));
+                        addresslist.Add(new KeyValuePair<string, byte>(addressText, mc.Addr));
                     }
                     KeyValuePair<string, byte> removevalue = new KeyValuePair<string, byte>();
                     foreach (var item in addresslist)
@@ -701,7 +700,7 @@ namespace MelteTia.ViewModels
                                 Core.FlagEmptyed += Core_FlagEmptyed;
                                 foreach (var item in UnitPanel)
                                 {
-                                    Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, TerminalCore.BaudRate_t.BR9600);
+                                    Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, TerminalCore.BaudRate_t.BR9600);
                                 }
                                 PodcastControlPanel.BaudRate.IsEnabled = false;
                                 MaskVisibility = Visibility.Visible;
@@ -729,7 +728,7 @@ namespace MelteTia.ViewModels
                                     // Sensors already at the target rate are skipped, so only the
                                     // others are queued.
                                     if (item.BaudRateMode != fastestbaudrate)
-                                        Core.cmdFlags.AddMisson(item.SlaveAddress, (TerminalCore.BaudRate_t)item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, fastestbaudrate);
+                                        Core.cmdFlags.AddMisson(item.SlaveAddress, item.BaudRateMode, TerminalCore.CommandMode_t.BaudRate, fastestbaudrate);
                                 }
                                 if (Core.AutoPlugInBaudRateMode == 0)
                                 {
@@ -923,7 +922,7 @@ namespace MelteTia.ViewModels
             p.SetBinding(SenserUnit.MACProperty, b.MAC.Binding);
             p.SetBinding(SenserUnit.IsConnectedProperty, b.IsConnected.Binding);            
             
-            Core.cmdFlags.AddMisson(p.SlaveAddress, (TerminalCore.BaudRate_t)p.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.NaN);
+            Core.cmdFlags.AddMisson(p.SlaveAddress, p.BaudRateMode, TerminalCore.CommandMode_t.Mode, IO.Evnevio.DWCS.DWCS_S5762.CurrentMode_t.NaN);
             addresslist.Remove(new KeyValuePair<string, byte>(p.AddressText, p.SlaveAddress));
             
             p.Visibility_Value2 = Visibility.Collapsed;
@@ -1062,7 +1061,7 @@ namespace MelteTia.ViewModels
             {
                 SenserUnit senser = (SenserUnit)sender;
                 Plot.Series.Remove(senser.MAC);
-                bool EnableChange = false;
+                bool inserted = false;
                 for (int i = 0; i < addresslist.Count(); i++)
                 {
                     if (addresslist[i].Value > senser.SlaveAddress)
@@ -1076,11 +1075,11 @@ namespace MelteTia.ViewModels
                         {
                             addresslist.AddFirst(new KeyValuePair<string, byte>(senser.AddressText, senser.SlaveAddress));
                         }
-                        EnableChange = true;
+                        inserted = true;
                         break;
                     }
                 }
-                if (!EnableChange)
+                if (!inserted)
                 {
                     addresslist.Add(new KeyValuePair<string, byte>(senser.AddressText, senser.SlaveAddress));
                 }
@@ -1261,8 +1260,7 @@ namespace MelteTia.ViewModels
         {
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                ModbusUnit u = (ModbusUnit)sender;                
-                AddSensor(u);                
+                AddSensor((ModbusUnit)sender);
             }), null);
         }
 

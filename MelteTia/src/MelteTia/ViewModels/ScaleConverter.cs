@@ -15,9 +15,9 @@ namespace MelteTia.ViewModels
         {
             if (values.Count() > 1 && values[0] is double && values[1] is double)
             {
-                double w = (double)values[0];
-                double h = (double)values[1];
-                return w * h;
+                double value = (double)values[0];
+                double scale = (double)values[1];
+                return value * scale;
             }
             return Binding.DoNothing;
         }

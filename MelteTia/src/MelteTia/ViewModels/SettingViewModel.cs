@@ -98,19 +98,19 @@ namespace MelteTia.ViewModels
             string[] comlist = SerialPort.GetPortNames();
             var r = IO.BaseSerialPort.GetPortsInfomation();
             ComList.Clear();
-            bool flag;
+            bool found;
             foreach (var i in comlist)
             {
-                flag = false;
+                found = false;
                 foreach (var j in r)
                 {
                     if (j.Value == i)
                     {
                         ComList.Add(j);
-                        flag = true;
+                        found = true;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
                     ComList.Add(new KeyValuePair<string, string>(i, i));
                 }
