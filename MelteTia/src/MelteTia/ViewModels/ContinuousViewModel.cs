@@ -157,17 +157,17 @@ namespace MelteTia.ViewModels
         /// </summary>
         private void CurrentValue_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var temp = sender as BindingObject<SignedCurrent>;
+            var currentValue = sender as BindingObject<SignedCurrent>;
             Application.Current.Dispatcher.BeginInvoke(
                     DispatcherPriority.Normal, new Action(() =>
                     {
                         try
                         {
-                            SignedCurrent signedCurrent = temp.Object;
+                            SignedCurrent signedCurrent = currentValue.Object;
                             double peak = Math.Abs(signedCurrent.Current);
                             // Readings with a magnitude of 200 or more are dropped, leaving the
                             // chart and the texts unchanged.
-                            if (Math.Abs(signedCurrent.Current) < 2E2 && signedCurrent != null)
+                            if (Math.Abs(signedCurrent.Current) < 200 && signedCurrent != null)
                             {
                                 // Drops the oldest point only when more than 30 are stored, so
                                 // after the add the series holds 31 points at X = -30 … 0.
@@ -199,23 +199,23 @@ namespace MelteTia.ViewModels
                                     // largest magnitude still stored. For example, 0.3 gives ±0.5
                                     // with a unit of 0.1. From 10 upward the current range is
                                     // kept.
-                                    double peak2 = double.MinValue;
+                                    double storedPeak = double.MinValue;
                                     foreach (var item in Plot.Series[MAC].Data)
                                     {
-                                        if (Math.Abs(item.Y) > peak2)
-                                            peak2 = Math.Abs(item.Y);
+                                        if (Math.Abs(item.Y) > storedPeak)
+                                            storedPeak = Math.Abs(item.Y);
                                     }
-                                    if (peak2 < 0.1)
+                                    if (storedPeak < 0.1)
                                         Plot.Axis.Y.SetAxis(0.100, -0.100, 0.020);
-                                    else if (peak2 < 0.5)
+                                    else if (storedPeak < 0.5)
                                         Plot.Axis.Y.SetAxis(0.500, -0.500, 0.100);
-                                    else if (peak2 < 1.0)
+                                    else if (storedPeak < 1.0)
                                         Plot.Axis.Y.SetAxis(1.000, -1.000, 0.200);
-                                    else if (peak2 < 2.0)
+                                    else if (storedPeak < 2.0)
                                         Plot.Axis.Y.SetAxis(2.000, -2.000, 0.400);
-                                    else if (peak2 < 5.0)
+                                    else if (storedPeak < 5.0)
                                         Plot.Axis.Y.SetAxis(5.000, -5.000, 1.000);
-                                    else if (peak2 < 10.0)
+                                    else if (storedPeak < 10.0)
                                         Plot.Axis.Y.SetAxis(10.000, -10.000, 2.000);
                                 }
 
@@ -282,13 +282,13 @@ namespace MelteTia.ViewModels
         {
             SizeChangedCommmand = new RelayCommand((o) =>
             {
-                if (o is UserControl MainWindow)
+                if (o is UserControl view)
                 {
                     // The scale is measured against a 580 × 450 reference and damped to 70%. It
                     // never drops below 1. At 1160 × 900 it is 1.4, giving a line thickness of 2.8
                     // and a font size of 16.8.
-                    double ScaleX2 = MainWindow.ActualWidth / 580;
-                    double ScaleY2 = MainWindow.ActualHeight / 450;
+                    double ScaleX2 = view.ActualWidth / 580;
+                    double ScaleY2 = view.ActualHeight / 450;
                     double ScaleMin = Math.Min(ScaleX2, ScaleY2) * 0.7;
                     if (ScaleMin < 1) ScaleMin = 1;
                     ScaleX = ScaleMin;

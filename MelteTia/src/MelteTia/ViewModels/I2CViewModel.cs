@@ -352,7 +352,7 @@ namespace MelteTia.ViewModels
                     // only to the selected ones.
                     foreach (SenserUnit u in UnitPanel)
                     {
-                        Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, (object)null);
+                        Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, null);
                     }
                 }
                 else
@@ -361,7 +361,7 @@ namespace MelteTia.ViewModels
                     {
                         if (u.IsSelected)
                         {
-                            Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, (object)null);
+                            Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, null);
                         }
                     }
                 }
@@ -373,7 +373,7 @@ namespace MelteTia.ViewModels
                 {
                     foreach(SenserUnit u in UnitPanel)
                     {
-                        Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, (object)null);
+                        Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, null);
                     }
                 }
                 else
@@ -382,7 +382,7 @@ namespace MelteTia.ViewModels
                     {
                         if(u.IsSelected)
                         {
-                            Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, (object)null);
+                            Core.cmdFlags.AddMisson(u.SlaveAddress, TerminalCore.CommandMode_t.Reset, null);
                         }
                     }
                 }
@@ -407,7 +407,7 @@ namespace MelteTia.ViewModels
                     PodcastControlPanel.BaudRate.IsEnabled = false;
                     // The combo index is the auto-plug-in mode minus one, so a mode of 1 selects
                     // the first entry. Fixed auto modes lock the combo.
-                    PodcastControlPanel.BaudRate.SelectedIndex = (int)Core.AutoPlugInBaudRateMode - 1;
+                    PodcastControlPanel.BaudRate.SelectedIndex = Core.AutoPlugInBaudRateMode - 1;
                 }
                 else
                 {
@@ -1082,7 +1082,7 @@ namespace MelteTia.ViewModels
 
                 // This reads SlaveAddress and BaudRateMode through the bindings set just above, so
                 // those bindings must come first.
-                Core.cmdFlags.AddMisson(a.SlaveAddress,a.BaudRateMode,TerminalCore.CommandMode_t.Mode, (object)DWCS_S5762.CurrentMode_t.NaN);
+                Core.cmdFlags.AddMisson(a.SlaveAddress,a.BaudRateMode,TerminalCore.CommandMode_t.Mode, DWCS_S5762.CurrentMode_t.NaN);
                 
                 // Removal matches both text and address, so AddressText must use the same "0AH"
                 // style as the list entries for the address to leave the list.
