@@ -37,12 +37,12 @@ namespace MelteTia
             // DragMove throws unless the left button is down.
             if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
             {
-                bool FLASH = false;
+                bool wasStarted = false;
                 // DragMove blocks until the mouse button is released. IsStart is paused for the
                 // drag and restored only if it was running before.
-                if (core.IsStart) { this.core.IsStart = false; FLASH = true; }
+                if (core.IsStart) { this.core.IsStart = false; wasStarted = true; }
                 this.DragMove();
-                if (FLASH) { this.core.IsStart = true; }
+                if (wasStarted) { this.core.IsStart = true; }
             }
         }
         private WindowState preState;

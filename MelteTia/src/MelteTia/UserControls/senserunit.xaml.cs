@@ -188,7 +188,7 @@ namespace MelteTia.UserControls
                 new PropertyMetadata(new SignedCurrent(SignedCurrent.Sign_t.TEMP, 27)));
         public static readonly DependencyProperty BaudRateModeProperty =
             DependencyProperty.Register("BaudRateMode", typeof(TC.BaudRate_t), typeof(SenserUnit),
-                new PropertyMetadata((TC.BaudRate_t)TC.BaudRate_t.Default, (d, e) => ((SenserUnit)d).OnPropertyChanged("BaudRate")));
+                new PropertyMetadata(TC.BaudRate_t.Default, (d, e) => ((SenserUnit)d).OnPropertyChanged("BaudRate")));
         public static readonly DependencyProperty Visibility_Value1Property =
             DependencyProperty.Register("Visibility_Value1", typeof(Visibility), typeof(SenserUnit),
                 new PropertyMetadata(Visibility.Visible));

@@ -51,10 +51,10 @@ namespace MelteTia.Views
             // whatever thread changes IsConnected.
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
             {
-                var ob = (BindingObject<bool>)sender;
-                if(ob != null)
+                var isConnected = (BindingObject<bool>)sender;
+                if(isConnected != null)
                 {
-                    if (ob.Object)
+                    if (isConnected.Object)
                     {
                         if (Loader.Visibility == Visibility.Visible)
                         {
@@ -82,10 +82,10 @@ namespace MelteTia.Views
 
         private void StartButton_MouseEnter(object sender, MouseEventArgs e)
         {
-            var ob = sender as PlayButton;
+            var playButton = sender as PlayButton;
             // 0.7 is the resting opacity set in the XAML. Once started, the button rests at 0 and
             // only shows on hover.
-            if(ob.IsStart)
+            if(playButton.IsStart)
             {
                 UIAnimation.DoubleAnimation(StartButton, OpacityProperty, 0, 1, new TimeSpan(0, 0, 0, 0, 500));
             }
@@ -97,8 +97,8 @@ namespace MelteTia.Views
 
         private void StartButton_MouseLeave(object sender, MouseEventArgs e)
         {
-            var ob = sender as PlayButton;
-            if (ob.IsStart)
+            var playButton = sender as PlayButton;
+            if (playButton.IsStart)
             {
                 UIAnimation.DoubleAnimation(StartButton, OpacityProperty, 1, 0, new TimeSpan(0, 0, 0, 0, 500));
             }
@@ -137,8 +137,8 @@ namespace MelteTia.Views
 
         private void StartButton_IsStartChanged(object sender, RoutedEventArgs e)
         {
-            var ob = (sender as PlayButton);
-            if (ob.IsStart)
+            var playButton = (sender as PlayButton);
+            if (playButton.IsStart)
             {
                 Mask.Visibility = Visibility.Visible;
                 UIAnimation.DoubleAnimation(Mask, OpacityProperty, 0.8, 0, new TimeSpan(0, 0, 0, 0, 300));

@@ -98,7 +98,7 @@ namespace MelteTia.Views
         private void Init_PopUp()
         {
             Grid grid = new Grid();
-            Border underline = new Border()
+            Border frame = new Border()
             {
                 Background = Brushes.Black,
                 BorderBrush = Brushes.White,
@@ -107,7 +107,7 @@ namespace MelteTia.Views
                 CornerRadius = new CornerRadius(5),
                 Margin = new Thickness(2)
             };
-            grid.Children.Add(underline);
+            grid.Children.Add(frame);
             var label = new DalroZo.CustomLabel
             {
                 Content = "Hello, Popup!",
@@ -153,9 +153,7 @@ namespace MelteTia.Views
         {
             // Matches on the exact runtime type name, so a subclass of Button does not fall into
             // the Button case.
-            string destinityVariable = sender.GetType().Name;
-
-            switch (destinityVariable)
+            switch (sender.GetType().Name)
             {
                 case nameof(StackPanel):
                     // nameof yields the field names, which equal the x:Name values in the XAML.

@@ -12,13 +12,13 @@ namespace MelteTia.UserControls.Modbus
     {
         /// <summary>
         /// There is no parameterless constructor, so this control can only be created in code, not
-        /// from XAML markup. When t is true Visibility_BaudRate starts Collapsed; otherwise it
+        /// from XAML markup. When hideBaudRate is true Visibility_BaudRate starts Collapsed; otherwise it
         /// keeps its default, Visible.
         /// </summary>
-        public PodcastControlPanel(bool t)
+        public PodcastControlPanel(bool hideBaudRate)
         {
             InitializeComponent();
-            if (t)
+            if (hideBaudRate)
             {
                 Visibility_BaudRate = Visibility.Collapsed;
             }
